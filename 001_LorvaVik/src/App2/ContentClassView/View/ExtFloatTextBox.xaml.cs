@@ -1,0 +1,20 @@
+using App2.GlobalCommand;
+using App2.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace App2.ContentClassView.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ExtFloatTextBox : ContentView
+    {
+        public ExtFloatTextBox()
+        {
+            // Builds the XAML tree; named elements stay null until this runs.
+            InitializeComponent();
+        }
+
+
+    }
+}

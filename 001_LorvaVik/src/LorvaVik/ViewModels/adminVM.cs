@@ -1,0 +1,322 @@
+using App2.ViewModels;
+using Autofac;
+using LorvaVik.Properties;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Termostat.ContentClasess;
+using UEventPools;
+
+namespace LorvaVik.ViewModels
+{
+    /// <summary>
+    /// Identity section with seven fields. The handlers index the flag arrays by each field's
+    /// indexarray_2, so the slot number and the constructor's last argument must match.
+    /// </summary>
+    public class adminVM: BaseViewModel
+    {
+        public bool[] HASError_2;
+        public bool[] HASChanged_2;
+        private const int count = 7;
+        public Termostat.ContentClasess.IEXTContent[] Values;
+        protected bool _HasChanged;
+        protected bool _HasError;
+        public UInt32 _ID = 1;
+
+        public adminVM()
+        {
+            Title = Resources.TITLE1;
+            HASError_2 = new bool[count];
+            HASChanged_2 = new bool[count];
+            Values = new IEXTContent[count];
+            create();
+        }
+
+        /// <summary>
+        /// A missing key logs a warning and returns an empty string. The value is trimmed, and null
+        /// becomes an empty string.
+        /// </summary>
+        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        {
+            string _result = "";
+            try
+            {
+                if (!parsmap_3.TryGetValue(v, out _result))
+                {
+                    App.logger.Warn($"Параметр {v} не найден");
+                }
+            }
+            catch { }
+            return (_result ?? "").Trim();
+        }
+
+        /// <summary>
+        /// Fills the fields from a parsed key/value map. It then marks everything unchanged and
+        /// error-free, so loaded values do not show as edits.
+        /// </summary>
+        public void SetValue(Dictionary<string, string> __Values, string bmod)
+        {
+            ID.SetValue_n(Getparsvalue1(__Values,"CBN"));
+            Int32 __val = 0;
+            try
+            {
+                // If BSN is missing or not a number, the serial becomes 0. That is below
+                // IntContent's minimum of 1.
+                Int32.TryParse(Getparsvalue1(__Values, "BSN"), out __val);
+            }
+            catch { }
+            SN.SetValue_n(__val);
+            Softver.SetValue_n(Getparsvalue1(__Values, "CSV"));
+            Hard.SetValue_n(Getparsvalue1(__Values, "CHV"));
+            CCRC.SetValue_n(Getparsvalue1(__Values, "CCRC"));
+            BSI.SetValue_n(Getparsvalue1(__Values, "BSI"));
+            Bmod.SetValue_n(bmod);
+            // Runs after all SetValue_n calls, so any change or error events they raised are wiped
+            // out.
+            for (int i = 0; i < count; i++)
+            {
+                Values[i].Unchanged();
+                Values[i].TruncateHistory();
+                HASChanged_2[i] = false;
+                HASError_2[i] = false;
+            }
+        }
+
+        /// <summary>
+        /// Restores the placeholder identity and serial 1. Bmod keeps its value.
+        /// </summary>
+        internal void Clear()
+        {
+            ID.SetValue_n("Тест БАРС");
+            SN.SetValue_n(1);
+            Softver.SetValue_n("");
+            Hard.SetValue_n("");
+            CCRC.SetValue_n("");
+            BSI.SetValue_n("");
+            for (int i = 0; i < count; i++)
+            {
+                Values[i].Unchanged();
+                Values[i].TruncateHistory();
+                HASChanged_2[i] = false;
+                HASError_2[i] = false;
+            }
+        }
+
+        private void create()
+        {
+            // In every entry below the last argument equals the array index.
+            Values[0] = new IDBARSContent("", "Идентификатор", 0);
+            ((IDBARSContent)Values[0]).OnlyOneStep = true;
+            ((IDBARSContent)Values[0]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((IDBARSContent)Values[0]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            // The serial number range is 1 to 999999.
+            Values[1] = new IntContent(1, "Заводской номер", 1, 999999, 1);
+            ((IntContent)Values[1]).OnlyOneStep = true;
+            ((IntContent)Values[1]).eHAS_Changed += new EXTContent<int>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((IntContent)Values[1]).eHAS_Error += new EXTContent<int>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            Values[2] = new StringContent("", "Softver", 2);
+            ((StringContent)Values[2]).OnlyOneStep = true;
+            ((StringContent)Values[2]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((StringContent)Values[2]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            Values[3] = new StringContent("", "Hard", 3);
+            ((StringContent)Values[3]).OnlyOneStep = true;
+            ((StringContent)Values[3]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((StringContent)Values[3]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            Values[4] = new StringContent("", "CRC", 4);
+            ((StringContent)Values[4]).OnlyOneStep = true;
+            ((StringContent)Values[4]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((StringContent)Values[4]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            Values[5] = new StringContent("", "Идентификатор SIM карты", 5);
+            ((StringContent)Values[5]).OnlyOneStep = true;
+            ((StringContent)Values[5]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((StringContent)Values[5]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+
+            Values[6] = new StringContent("", "Модель", 6);
+            ((StringContent)Values[6]).OnlyOneStep = true;
+            ((StringContent)Values[6]).eHAS_Changed += new EXTContent<string>.ContentChangedHandler(AdminVM_eHAS_Changed);
+            ((StringContent)Values[6]).eHAS_Error += new EXTContent<string>.ContentErrorHandler(AdminVM_eHAS_Error);
+        }
+
+        private void AdminVM_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
+        {
+            IEXTContent data = (IEXTContent)sender;
+            // A sender that does not implement IEXTContent throws InvalidCastException here.
+            HASError_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            HasError = hasitError();
+        }
+
+        private void AdminVM_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
+        {
+            IEXTContent data = (IEXTContent)sender;
+            HASChanged_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            HasChanged = isitchanged();
+        }
+
+        public bool HasChanged
+        {
+            get
+            {
+                return _HasChanged;
+            }
+            set
+            {
+                _HasChanged = value;
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    // Section id 0 in BarsMainVM is the identity section. First throws if it is
+                    // missing.
+                    var sectionVM = App.container.Resolve<BarsMainVM>().lSection.Where(it => it.id == 0).First();
+                    sectionVM.HasChanged = _HasChanged;
+                    OnPropertyChanged(() => HasChanged);
+                });
+            }
+        }
+
+        public bool HasError
+        {
+            get
+            {
+                return _HasError;
+            }
+            set
+            {
+                _HasError = value;
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    var sectionVM = App.container.Resolve<BarsMainVM>().lSection.Where(it=>it.id==0).First();
+                    sectionVM.HasError = _HasError;
+                    OnPropertyChanged(() => HasError);
+                });
+            }
+        }
+
+        protected Boolean isitchanged()
+        {
+            for (int i = 0; i < HASChanged_2.Length; i++)
+            {
+                if (HASChanged_2[i])
+                {
+
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        protected Boolean hasitError()
+        {
+            for (int i = 0; i < HASError_2.Length; i++)
+            {
+                if (HASError_2[i])
+                {
+
+                    return true;
+                }
+            }
+            return false;
+        }
+        public IDBARSContent ID
+        {
+
+            get
+            {
+                // The cast assumes slot 0 still holds an IDBARSContent. The setter does not check
+                // that.
+                return (IDBARSContent)Values[0];
+            }
+            set
+            {
+
+                Values[0] = value;
+                OnPropertyChanged(() => ID);
+            }
+        }
+        public IntContent SN
+        {
+
+            get
+            {
+                return (IntContent)Values[1];
+            }
+            set
+            {
+                Values[1] = value;
+                 OnPropertyChanged(() => SN);
+            }
+        }
+        
+        public StringContent  Softver
+        {
+
+            get
+            {
+                return (StringContent)Values[2];
+            }
+            set
+            {
+                Values[2] = value;
+           OnPropertyChanged(() => Softver);
+            }
+        }
+        public StringContent Hard
+        {
+
+            get
+            {
+                return (StringContent)Values[3];
+            }
+            set
+            {
+                Values[3] = value;
+                OnPropertyChanged(() => Hard);
+            }
+        }
+        
+         public StringContent CCRC
+        {
+
+            get
+            {
+                return (StringContent)Values[4];
+            }
+            set
+            {
+                Values[4] = value;
+                OnPropertyChanged(() => CCRC);
+            }
+        }
+
+        public StringContent BSI
+        {
+
+            get
+            {
+                return  (StringContent)Values[5];
+            }
+            set
+            {
+                Values[5] = value;
+                OnPropertyChanged(() => BSI);
+            }
+        }
+
+        public StringContent Bmod
+        {
+
+            get
+            {
+                return (StringContent)Values[6];
+            }
+            set
+            {
+                Values[6] = value;
+                OnPropertyChanged(() => Bmod);
+            }
+        }
+    }
+}

@@ -1,0 +1,161 @@
+using Android.Bluetooth;
+using Android.Content;
+using Android.App;
+using Android.OS;
+
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading;
+using System;
+using LorvaVik.Models.bluetooth;
+using InTheHand.Net.Sockets;
+
+namespace LorvaVik.Droid
+{
+  /// <summary>
+  /// Lists paired devices and holds one serial-port socket; each successful Open replaces the
+  /// stored socket.
+  /// </summary>
+  public class BLTFinder : IBLTFinder
+  {
+    int timeout; // время
+    BluetoothSocket BthSocket = null;
+
+    /// <summary>
+    /// True only while a socket exists and reports itself connected.
+    /// </summary>
+    public bool IsOpen { get { return BthSocket != null && BthSocket.IsConnected; } }
+    public int TimeOut { get => timeout; set => timeout = value; }
+
+    public BLTFinder()
+    {
+      TimeOut = 5000;
+    }
+
+    /// <summary>
+    /// Получить список устройств.
+    /// </summary>
+    public List<InTheHand.Net.Sockets.BluetoothDeviceInfo> GetBLTDevList()
+    {
+      int sleepTime = 200;
+      BluetoothAdapter BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+      Thread.Sleep(sleepTime);
+      if (BtAdapter == null)
+      {
+        App.logger.Warn("No Bluetooth adapter found.");
+        // No adapter gives an empty list, never null.
+        return new List<BluetoothDeviceInfo>();
+      }
+      App.logger.Trace("Adapter found!!");
+      // A disabled adapter is only logged; the bonded list is still read.
+      if (!BtAdapter.IsEnabled)
+      {
+        App.logger.Warn("Bluetooth adapter is not enabled.");
+      }
+      else
+      {
+        App.logger.Trace("Adapter enabled!");
+      }
+      App.logger.Trace("count=" + BtAdapter.BondedDevices.Count.ToString());
+
+      List<BluetoothDeviceInfo> BLTDeviceList = new List<BluetoothDeviceInfo>();
+      // Only bonded devices are returned; discovery results are not collected here.
+      BtAdapter.StartDiscovery();
+      foreach (BluetoothDevice dev in BtAdapter.BondedDevices)
+      {
+        // A device that fails here, for example through a null name or a failed cast, is logged
+        // and skipped, and the rest are still listed.
+        try
+        {
+          App.logger.Trace("Paired devices found: " + dev.Name.ToUpper());
+          BluetoothDeviceInfo info = (BluetoothDeviceInfo)dev;
+          BLTDeviceList.Add(info);
+        }
+        catch (Exception ex)
+        {
+          App.logger.Error(ex.Message);
+        }
+      }
+      return BLTDeviceList;
+    }
+
+    public void OpenSettings()
+    {
+      var intent = new Intent(global::Android.Provider.Settings.ActionBluetoothSettings);
+      intent.SetFlags(ActivityFlags.NewTask);
+      global::Android.App.Application.Context.StartActivity(intent); 
+    }
+
+    /// <summary>
+    /// Connects to the first bonded device whose name contains the given text, ignoring case.
+    /// Returns false for no adapter, a disabled adapter, no match or a failed connect. A null name
+    /// throws.
+    /// </summary>
+    public bool Open(string name)
+    {
+      BluetoothDevice btDev = null;
+      Android.Bluetooth.BluetoothAdapter BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+      BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+      if (BtAdapter == null)
+      {
+        return false;
+      }
+      if (!BtAdapter.IsEnabled)
+      {
+        return false;
+      }
+      foreach (BluetoothDevice dev in BtAdapter.BondedDevices)
+      {
+        if (dev.Name.ToUpper().IndexOf(name.ToUpper()) >= 0)
+        {
+          btDev = dev;
+          break; // Если устройство по имени найдено - выходим из цикла.
+        }
+      }
+      if (btDev == null)
+      {
+        return false;
+      }
+
+      //popular id
+      var idBT = "00001101-0000-1000-8000-00805f9b34fb";//цифры вставляются из UUID модуля HC-05
+      Java.Util.UUID id = Java.Util.UUID.FromString(idBT);
+      // The insecure socket does not require an authenticated, encrypted link.
+      if (Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.GingerbreadMr1)
+      {
+        BthSocket = btDev.CreateInsecureRfcommSocketToServiceRecord(id);
+      }
+      else
+      {
+        BthSocket = btDev.CreateRfcommSocketToServiceRecord(id);
+      }
+      if (BthSocket == null)
+      {
+        return false;
+      }
+
+      try
+      {
+        // Connect blocks until it connects or fails, so this call should stay off the UI thread.
+        BthSocket.Connect();
+      }
+      catch (Exception e)
+      {
+        return false;
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// Закрыть связь
+    /// </summary>
+    public void Close()
+    {
+      // The field keeps the closed socket, so IsOpen reads that socket's state afterwards.
+      if (BthSocket != null)
+      {
+        BthSocket.Close();
+      }
+   }
+  }
+}
