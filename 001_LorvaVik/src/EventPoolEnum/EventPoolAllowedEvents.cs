@@ -11,6 +11,6 @@ namespace EventPoolEnum
         ConnetionBreak, HasChanged,
         JobWBase, JobWSPD, JobWSum, JobWCA1, JobTime,JobWTime, JobTime1, JobTime2,JobTime_2,JobConnectOnly,
         TryCount, JobPing_2,JobBase_0,JobPing_0,JobWBase_0,  JobBRM, JobClose,
-        CurrentWorkBreak, CloseDialog, CloseDialog1,         JobTime3
+        CurrentWorkBreak, CloseDialog, CloseDialog1,         JobTime3, APP_DESTROY
     }
 }

@@ -80,6 +80,7 @@ namespace LorvaVik.Queues
                 {
 
                     // обрабатываем элемент на стороне потребления
+                    are.Reset();
                     job.ActionWrappers_.Invoke();
                     are.WaitOne();
                 }

@@ -23,7 +23,7 @@ namespace LorvaVik.Queues
 
             Action act = () =>
             {
-                var result = proto.BRM();
+                proto.BRM();
             };
             // The request runs on a separate task so its exceptions can be collected in the
             // continuation instead of escaping to the queue worker.

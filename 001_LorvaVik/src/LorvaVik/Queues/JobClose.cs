@@ -26,7 +26,7 @@ namespace LorvaVik.Queues
 
             Action act = () =>
             {
-                var result = proto.CLOSE();
+                proto.CLOSE();
             };
             // Runs on a pool task so failures surface as the task's exceptions rather than on the
             // queue worker.

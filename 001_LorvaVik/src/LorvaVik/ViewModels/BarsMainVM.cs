@@ -141,10 +141,11 @@ namespace LorvaVik.ViewModels
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime1.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime_2.ToString()); } catch { }
+            try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime3.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobConnectOnly.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobConnectOnly.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, int>(this, EventPoolAllowedEvents.TryCount.ToString()); } catch { }
-            try { MessagingCenter.Unsubscribe<object, int>(this, EventPoolAllowedEvents.JobWTime.ToString()); } catch { }
+            try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobWTime.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobPing_2.ToString()); } catch { }
             try { MessagingCenter.Unsubscribe<object>(this, EventPoolAllowedEvents.CloseDialog.ToString()); } catch { }
         }

@@ -35,10 +35,10 @@ namespace LorvaVik.ViewModels
             // The second input section gets its own ID and title. Without them it would match the
             // first DIVMModel.
             DI2._ID = 11;
-            DI2.Title = Resources.TITLE12;
+            DI2.Title = Properties.Resources.TITLE12;
             CH1 = new ChannalVM();
             CH2= new ChannalVM();
-            CH2.Title = Resources.TITLE4;
+            CH2.Title = Properties.Resources.TITLE4;
             // CH2 is made the same way as CH1, then given its own ID and title so the two channels
             // stay distinct.
             CH2._ID = 3;

@@ -26,7 +26,7 @@ namespace LorvaVik.ViewModels
         protected bool _HasError;
         public CSD_model()
         {
-            Title = Resources.TITLE10;
+            Title = Properties.Resources.TITLE10;
             HASError_2 = new bool[count];
             HASChanged_2 = new bool[count];
             Values = new IEXTContent[count];

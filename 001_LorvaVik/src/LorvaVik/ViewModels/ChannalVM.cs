@@ -36,7 +36,7 @@ namespace LorvaVik.ViewModels
         public ChannalVM()
         {
 
-            Title = Resources.TITLE3;
+            Title = Properties.Resources.TITLE3;
             HASError_2 = new bool[count];
             HASChanged_2 = new bool[count];
 

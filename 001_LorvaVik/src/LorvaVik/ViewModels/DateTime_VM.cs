@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Autofac;
 using LorvaVik.Properties;
 using LorvaVik.Views;
-using Termostat.DataClasses;
 using Xamarin.Forms;
 using App2;
 using App2.ViewModels;
@@ -24,7 +23,7 @@ namespace LorvaVik.ViewModels
     {
         public DateTime_VM()
         {
-            Title = Resources.TITLE11;
+            Title = Properties.Resources.TITLE11;
             // blocked being true means the commands are available. It is set to false while a
             // request runs and back to true when the dialog closes.
             blocked = true;
@@ -194,7 +193,7 @@ namespace LorvaVik.ViewModels
         public ICommand WriteTimePressCommand => _WriteTimePressCommand ?? (_WriteTimePressCommand = new Command(s => wtComm(s)));
         IProgressDialog dialog;
         /// <summary>
-        /// Subscribes to JobTime_2 for this request before starting SetTime, so the reply cannot
+        /// Subscribes to JobTime2 for this request before starting SetTime, so the reply cannot
         /// arrive before there is a handler.
         /// </summary>
         async void wtComm(object item)
@@ -214,7 +213,7 @@ namespace LorvaVik.ViewModels
             App.mainQueue.StopTimer();
 
 
-            MessagingCenter.Subscribe<object, string>(this, EventPoolAllowedEvents.JobTime_2.ToString(), OnReadTime2);
+            MessagingCenter.Subscribe<object, string>(this, EventPoolAllowedEvents.JobTime2.ToString(), OnReadTime2);
 
             UserDialogs.Instance.ShowLoading(WRITE_2, MaskType.Black);
             await Task.Delay(300);
@@ -228,8 +227,7 @@ namespace LorvaVik.ViewModels
         public const string WRITE_2 = "Синхронизация времени";
         private void OnReadTime2(object arg1, string arg2)
         {
-            // This unsubscribes from JobTime2, while the subscription above is to JobTime_2. The
-            // JobTime_2 handler stays registered.
+            // One-shot: removed here, subscribed again by the next wtComm.
             MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime2.ToString());
             Task.Run(() =>
             {

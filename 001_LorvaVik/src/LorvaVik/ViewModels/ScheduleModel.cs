@@ -23,7 +23,7 @@ namespace LorvaVik.ViewModels
 
         public ScheduleModel()
         {
-            Title = Resources.TITLE6;
+            Title = Properties.Resources.TITLE6;
             HASError_2 = new bool[count];
             HASChanged_2 = new bool[count];
             Values = new Termostat.ContentClasess.IntContent[count];

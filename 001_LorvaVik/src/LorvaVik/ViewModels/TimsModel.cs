@@ -4,7 +4,6 @@ using Termostat.ContentClasess;
 using UEventPools;
 using Xamarin.Forms;
 using Autofac;
-using LorvaVik.Services;
 using LorvaVik.Views;
 
 namespace LorvaVik.ViewModels

@@ -25,7 +25,7 @@ namespace LorvaVik.ViewModels
 
         public adminVM()
         {
-            Title = Resources.TITLE1;
+            Title = Properties.Resources.TITLE1;
             HASError_2 = new bool[count];
             HASChanged_2 = new bool[count];
             Values = new IEXTContent[count];

@@ -5,7 +5,6 @@ using UEventPools;
 using Xamarin.Forms;
 using LorvaVik.Views;
 using Autofac;
-using LorvaVik.Services;
 
 namespace LorvaVik.ViewModels
 {

@@ -1,4 +1,3 @@
-using LorvaVik.Models.Bluetooth;
 using LorvaVik.ViewModels.BlueTooth;
 using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Sockets;

@@ -1,6 +1,5 @@
 using LorvaVik.Common;
 using LorvaVik.Common.Converters;
-using LorvaVik.Data.Logs;
 using LorvaVik.ViewModels;
 using NLog;
 using Xamarin.Forms;

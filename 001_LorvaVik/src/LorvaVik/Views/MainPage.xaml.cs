@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Autofac;
-using LorvaVik.Data;
 using LorvaVik.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

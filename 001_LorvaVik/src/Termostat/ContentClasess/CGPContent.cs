@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Text.RegularExpressions;
 
-using Termostat.SRC.ContentClasess;
 using UEventPools;
 
 namespace Termostat.ContentClasess

@@ -164,8 +164,8 @@ namespace Termostat.ContentClasess
                 // plus 4. Doubled braces keep the positional placeholders for the second Format
                 // call.
                 var templ = string.Format("{{0,-{0}}}{{1,-{1}}}= {{2,-{2}}}\n" + "{{3,-{3}}}= {{4,-{4}}}", 0, Prev.Length + 4,
-                    OldValue.Length + 4, this.NewValue.Length + 4, NewValue.Length + 4);
-                return string.Format(templ, "", Prev, OldValue, this.NewValue, NewValue);
+                    OldValue.Length + 4, EXTContent<int>.NewValue.Length + 4, NewValue.Length + 4);
+                return string.Format(templ, "", Prev, OldValue, EXTContent<int>.NewValue, NewValue);
             }
             return "";
         }

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XF.Material.Forms.UI;
-using CGP;
 using App2.Common.Behaviors;
 
 namespace App2.ContentClassView.View

@@ -1,5 +1,3 @@
-using App2.GlobalCommand;
-using App2.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

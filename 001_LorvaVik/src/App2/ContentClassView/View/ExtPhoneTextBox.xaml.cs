@@ -1,4 +1,3 @@
-using App2.ContentClassView.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using App2.Pages;
 using App2.ViewModels;
 using System;
 using Termostat.ContentClasess;

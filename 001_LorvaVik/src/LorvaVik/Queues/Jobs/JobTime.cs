@@ -28,7 +28,7 @@ namespace LorvaVik.Queues.Jobs
 
             Action act = () =>
             {
-                var result = proto.ReadT();
+                proto.ReadT();
             };
 
                       

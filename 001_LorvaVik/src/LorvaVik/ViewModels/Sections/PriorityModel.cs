@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using LorvaVik.Services;
 using Termostat.ContentClasess;
 using UEventPools;
 using Xamarin.Forms;

@@ -1,8 +1,5 @@
 using App2.ContentClassView.View;
-using App2.ViewModel.VMPages.ValueClasses;
 using Autofac;
-using LorvaVik.Navigation;
-using LorvaVik.Services;
 using LorvaVik.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

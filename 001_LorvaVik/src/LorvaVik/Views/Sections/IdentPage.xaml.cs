@@ -2,15 +2,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Autofac;
 using LorvaVik.ViewModels;
-using Barsknet;
 using InTheHand.Net.Bluetooth;
-using KazSoftwares.Bmp2Zpl;
 using Acr.UserDialogs;
 using NLog;
 using Xamarin.Essentials;
-using LorvaVik.ViewModels.PartVM;
 using App2.ContentClassView.View;
-using App2.Clases.BLTH;
 using System.Net.Sockets;
 
 
