@@ -208,7 +208,8 @@ namespace LorvaVik.Headless
                     return;
                 case Picker picker:
                     var items = picker.Items.ToList();
-                    sb.AppendLine($"{indent}[{Number(picker)}] picker {picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? items[picker.SelectedIndex] : "-")}  ({string.Join(" | ", items.Select((s, i) => $"{i} {s}"))})");
+                    var choices = items.Count <= 12 ? string.Join(" | ", items.Select((s, i) => $"{i} {s}")) : $"0..{items.Count - 1}: {items.First()} .. {items.Last()}";
+                    sb.AppendLine($"{indent}[{Number(picker)}] picker {picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? items[picker.SelectedIndex] : "-")}  ({choices})");
                     return;
                 case Switch sw:
                     sb.AppendLine($"{indent}[{Number(sw)}] switch {(sw.IsToggled ? "on" : "off")}");

@@ -93,6 +93,21 @@ namespace LorvaVik.Tests
             return WaitFor(s => s.Contains("Bars02_" + controller.Settings["BSN"]) && !s.Contains("Loading:"), 90);
         }
 
+        /// <summary>
+        /// The controller stops answering. The link waits 1 s for an answer instead of 5; a read
+        /// that was running puts its 5 s back when it ends, so that is undone for a while.
+        /// </summary>
+        public static void BreakLink(Controller controller)
+        {
+            controller.Silent = true;
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < 7)
+            {
+                if (Host.Link.TimeOut == 5000) Host.Link.TimeOut = 1000;
+                Thread.Sleep(20);
+            }
+        }
+
         public static Controller ControllerOf(Variant variant) => (Screen != null ? Host.Controllers : null).First(c => c.Variant == variant && !c.Silent);
     }
 }

@@ -67,5 +67,18 @@ namespace LorvaVik.Tests
             screen = Phone.WaitFor(s => s.Contains("ПОДКЛЮЧЕННЫЕ УСТРОЙСТВА") && !s.Contains("Loading:"), 30);
             Assert.Contains(silent.Name, screen);
         }
+
+        [Fact]
+        public void Sleep_and_resume_keep_the_PostFinalizer_property()
+        {
+            Phone.Home();
+            Assert.Equal(false, App.Current.Properties["PostFinalizer"]);
+            Host.Ui.Invoke(() => { App.Current.SendSleep(); return 0; });
+            Phone.Screen.Settle();
+            Assert.Equal(true, App.Current.Properties["PostFinalizer"]);
+            Host.Ui.Invoke(() => { App.Current.SendResume(); return 0; });
+            Phone.Screen.Settle();
+            Assert.Equal(false, App.Current.Properties["PostFinalizer"]);
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace LorvaVik.Queues.Jobs
             };
 
             // Set on any cancellation in the chain or on a failure while waiting. It makes the job
-            // ask the UI to close its dialog.
+            // report the broken link.
             bool neednextstepbreak = false;
         
             // The chain alternates a read with its completion handler. Each read step is
@@ -341,11 +341,11 @@ namespace LorvaVik.Queues.Jobs
             }
          
 
-            // The dialog closes if any step in the chain was canceled, so the UI does not wait for
-            // a read that was skipped.
+            // A step that was canceled or failed means the link broke during the read: the screen
+            // closes its dialog, shows the alert and disconnects.
             if (neednextstepbreak)
             {
-                Xamarin.Forms.MessagingCenter.Send<object>(this, EventPoolEnum.EventPoolAllowedEvents.CloseDialog.ToString());
+                Xamarin.Forms.MessagingCenter.Send<object>(this, EventPoolEnum.EventPoolAllowedEvents.ConnetionBreak.ToString());
             }
 
             // Must run after the whole chain so the next queued job starts only when the read
