@@ -2,13 +2,18 @@ using Android.Bluetooth;
 using Android.Content;
 using Android.App;
 using Android.OS;
+using Android.Runtime;
 
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Net.Http;
 using System.Threading;
 using System;
 using LorvaVik.Models.bluetooth;
 using InTheHand.Net.Sockets;
+
+[assembly: Xamarin.Forms.Dependency(typeof(LorvaVik.Droid.BLTFinder))]
 
 namespace LorvaVik.Droid
 {
@@ -16,7 +21,7 @@ namespace LorvaVik.Droid
   /// Lists paired devices and holds one serial-port socket; each successful Open replaces the
   /// stored socket.
   /// </summary>
-  public class BLTFinder : IBLTFinder
+  public class BLTFinder : IBLTFinder, ISyncSPPBth
   {
     int timeout; // время
     BluetoothSocket BthSocket = null;
@@ -157,5 +162,67 @@ namespace LorvaVik.Droid
         BthSocket.Close();
       }
    }
+
+    /// <summary>
+    /// Sends the bytes on the socket's output stream.
+    /// </summary>
+    public void Write(byte[] b, int v, int length)
+    {
+      BthSocket.OutputStream.Write(b, v, length);
+    }
+
+    /// <summary>
+    /// Waits at most TimeOut ms for a byte, then throws TimeoutException. A closed or dead socket
+    /// throws IOException.
+    /// </summary>
+    public byte ReadByte()
+    {
+      if (!IsOpen)
+        throw new IOException("Нет подключения");
+      var deadline = DateTime.UtcNow.AddMilliseconds(timeout);
+      while (!BthSocket.InputStream.IsDataAvailable())
+      {
+        if (DateTime.UtcNow >= deadline)
+          throw new TimeoutException();
+        Thread.Sleep(5);
+      }
+      int b = BthSocket.InputStream.ReadByte();
+      if (b < 0)
+        throw new IOException("Соединение закрыто");
+      return (byte)b;
+    }
+
+    /// <summary>
+    /// Drops the bytes already received.
+    /// </summary>
+    public void DiscardInBuffer()
+    {
+      if (!IsOpen) return;
+      while (BthSocket.InputStream.IsDataAvailable())
+        BthSocket.InputStream.ReadByte();
+    }
+
+    /// <summary>
+    /// The socket keeps no unsent bytes; a flush sends what the stream holds.
+    /// </summary>
+    public void DiscardOutBuffer()
+    {
+      if (!IsOpen) return;
+      BthSocket.OutputStream.Flush();
+    }
+
+    /// <summary>
+    /// Names of the bonded devices; empty without an adapter.
+    /// </summary>
+    public ObservableCollection<string> PairedDevices()
+    {
+      var names = new ObservableCollection<string>();
+      BluetoothAdapter BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+      if (BtAdapter == null)
+        return names;
+      foreach (BluetoothDevice dev in BtAdapter.BondedDevices)
+        names.Add(dev.Name);
+      return names;
+    }
   }
 }

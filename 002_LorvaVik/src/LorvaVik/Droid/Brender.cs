@@ -2,6 +2,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(LorvaVik.Droid.Brender))]
+
 namespace LorvaVik.Droid
 {
   public class Brender : ButtonRenderer

@@ -5,6 +5,8 @@ using System.IO;
 using Android.OS;
 using Android.Preferences;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LorvaVik.Droid.FileHelper))]
+
 namespace LorvaVik.Droid
 {
   public class FileHelper : IFileHelper

@@ -21,7 +21,6 @@ using XF.Material.Droid;
 
 using Application = Android.App.Application;
 using Android.Content;
-using FormsApp;
 
 namespace LorvaVik.Droid
 {
