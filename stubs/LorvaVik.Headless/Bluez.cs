@@ -37,7 +37,7 @@ namespace LorvaVik.Headless
         readonly IList<Controller> controllers;
         readonly HashSet<string> registered = new HashSet<string>();
         Connection connection;
-        int daemonPid;
+        Process daemon;
         string dir;
 
         public Bluez(IList<Controller> controllers) { this.controllers = controllers; }
@@ -47,17 +47,13 @@ namespace LorvaVik.Headless
         {
             dir = Path.Combine(Path.GetTempPath(), "lorvavik-bus-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(dir);
-            string address = "unix:path=" + Path.Combine(dir, "bus");
-            var psi = new ProcessStartInfo("dbus-daemon", $"--session --address={address} --fork --print-pid")
-            {
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-            };
-            using (var p = Process.Start(psi))
-            {
-                daemonPid = int.Parse(p.StandardOutput.ReadLine().Trim());
-                p.WaitForExit();
-            }
+            string socket = Path.Combine(dir, "bus");
+            string address = "unix:path=" + socket;
+            // The daemon is ended with this process however it ends: a shell waits on it.
+            daemon = Process.Start(new ProcessStartInfo("sh", new[] { "-c",
+                $"dbus-daemon --session --nofork --address={address} & d=$!; " +
+                $"while kill -0 {Environment.ProcessId} 2>/dev/null; do sleep 1; done; kill $d" }));
+            for (int i = 0; i < 100 && !File.Exists(socket); i++) System.Threading.Thread.Sleep(50);
             Environment.SetEnvironmentVariable("DBUS_SYSTEM_BUS_ADDRESS", address);
             connection = new Connection(new ClientConnectionOptions(address) { RunContinuationsAsynchronously = true });
             connection.ConnectAsync().Wait();
@@ -72,7 +68,7 @@ namespace LorvaVik.Headless
         {
             foreach (var c in Snapshot())
                 if (registered.Add(c.Name))
-                    connection.RegisterObjectAsync(new Device(c, DevicePath(c))).Wait();
+                    connection.RegisterObjectAsync(new Device(c, Address(c), DevicePath(c))).Wait();
         }
 
         List<Controller> Snapshot() { lock (controllers) return controllers.ToList(); }
@@ -84,10 +80,10 @@ namespace LorvaVik.Headless
         public void Dispose()
         {
             connection?.Dispose();
-            if (daemonPid > 0)
+            if (daemon != null)
             {
-                try { Process.GetProcessById(daemonPid).Kill(); } catch (ArgumentException) { } catch (InvalidOperationException) { }
-                daemonPid = 0;
+                try { daemon.Kill(entireProcessTree: true); } catch (InvalidOperationException) { }
+                daemon = null;
             }
             if (dir != null) try { Directory.Delete(dir, true); } catch (IOException) { }
         }
@@ -126,9 +122,12 @@ namespace LorvaVik.Headless
         class Device : IBluezDevice
         {
             readonly Controller controller;
-            readonly ObjectPath path;
-            public Device(Controller controller, ObjectPath path) { this.controller = controller; this.path = path; }
-            public ObjectPath ObjectPath => path;
+            readonly string address;
+            public Device(Controller controller, string address, ObjectPath path)
+            {
+                this.controller = controller; this.address = address; ObjectPath = path;
+            }
+            public ObjectPath ObjectPath { get; }
 
             public static IDictionary<string, object> PropertiesOf(Controller c, string address) => new Dictionary<string, object>
             {
@@ -136,9 +135,8 @@ namespace LorvaVik.Headless
                 ["UUIDs"] = new[] { "00001101-0000-1000-8000-00805f9b34fb" },
             };
 
-            IDictionary<string, object> Properties => PropertiesOf(controller, path.ToString().Substring(path.ToString().Length - 17).Replace('_', ':'));
-            public Task<IDictionary<string, object>> GetAllAsync() => Task.FromResult(Properties);
-            public Task<object> GetAsync(string prop) => Task.FromResult(Properties[prop]);
+            public Task<IDictionary<string, object>> GetAllAsync() => Task.FromResult(PropertiesOf(controller, address));
+            public Task<object> GetAsync(string prop) => Task.FromResult(PropertiesOf(controller, address)[prop]);
         }
     }
 }
