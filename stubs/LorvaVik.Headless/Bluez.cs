@@ -51,7 +51,7 @@ namespace LorvaVik.Headless
             string address = "unix:path=" + socket;
             // The daemon is ended with this process however it ends: a shell waits on it.
             daemon = Process.Start(new ProcessStartInfo("sh", new[] { "-c",
-                $"dbus-daemon --session --nofork --address={address} & d=$!; " +
+                $"dbus-daemon --session --nofork --address={address} 2>/dev/null & d=$!; " +
                 $"while kill -0 {Environment.ProcessId} 2>/dev/null; do sleep 1; done; kill $d" }));
             for (int i = 0; i < 100 && !File.Exists(socket); i++) System.Threading.Thread.Sleep(50);
             Environment.SetEnvironmentVariable("DBUS_SYSTEM_BUS_ADDRESS", address);

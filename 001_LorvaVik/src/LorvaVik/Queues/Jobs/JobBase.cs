@@ -40,7 +40,8 @@ namespace LorvaVik.Queues.Jobs
             bool neednextstepbreak = false;
         
             // The chain alternates a read with its completion handler. Each read step is
-            // OnlyOnRanToCompletion, and each completion step runs on any outcome.
+            // OnlyOnRanToCompletion, and each completion step runs on any outcome; one that finds
+            // its read canceled throws, so no later read runs.
             var task = Task.Factory.StartNew(act).ContinueWith((t) =>
             {
                 if (t.IsFaulted)
@@ -112,6 +113,7 @@ namespace LorvaVik.Queues.Jobs
                 {
                     Console.WriteLine("Readspd IsCanceled");
                     neednextstepbreak = true;
+                    throw new TaskCanceledException();
                 }
                 else
                 {
@@ -162,6 +164,7 @@ namespace LorvaVik.Queues.Jobs
                 {
                     Console.WriteLine("ReadSUM IsCanceled");
                     neednextstepbreak = true;
+                    throw new TaskCanceledException();
                 }
                 else
                 {
@@ -213,6 +216,7 @@ namespace LorvaVik.Queues.Jobs
                        {
                            Console.WriteLine("ReadTIsCanceled");
                            neednextstepbreak = true;
+                           throw new TaskCanceledException();
                        }
                        else
                        {
@@ -264,6 +268,7 @@ namespace LorvaVik.Queues.Jobs
                        {
                            Console.WriteLine("Read_CA1 IsCanceled");
                            neednextstepbreak = true;
+                           throw new TaskCanceledException();
                        }
                        else
                        {
