@@ -80,6 +80,7 @@ namespace LorvaVik.Queues
                 {
 
                     // обрабатываем элемент на стороне потребления
+                    // Cleared before each job, so the wait below lasts until this job signals.
                     are.Reset();
                     job.ActionWrappers_.Invoke();
                     are.WaitOne();
