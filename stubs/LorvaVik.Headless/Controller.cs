@@ -59,9 +59,7 @@ namespace LorvaVik.Headless
             if (!Silent)
             {
                 try { answer = Answer(text); }
-                catch (FormatException) { answer = "#N;$"; }
-                catch (ArgumentException) { answer = "#N;$"; }
-                catch (IndexOutOfRangeException) { answer = "#N;$"; }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { answer = "#N;$"; }
             }
             return answer == null ? new byte[0] : Cp1251.GetBytes(answer);
         }

@@ -26,8 +26,6 @@ namespace LorvaVik.Headless
 
         public int TimeOut { get; set; }
         public bool IsOpen => connected != null;
-        /// <summary>The controller the link is open to, or null.</summary>
-        public Controller Connected => connected;
 
         /// <summary>Opens the link to the first controller whose name holds the text, case ignored.</summary>
         public bool Open(string name)

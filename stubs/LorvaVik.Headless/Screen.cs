@@ -31,8 +31,6 @@ namespace LorvaVik.Headless
         }
 
         /// <summary>The page on top of the current tab's navigation stack.</summary>
-        public Page CurrentPage => ui.Invoke(() => Top(app.MainPage));
-
         static Page Top(Page page)
         {
             if (page.Navigation.ModalStack.Count > 0) return Top(page.Navigation.ModalStack.Last());

@@ -33,8 +33,7 @@ namespace LorvaVik.Tests
         /// <summary>The number of the first touchable line that holds the text.</summary>
         public static int Number(string screen, string text)
         {
-            var line = screen.Split('\n').First(l => l.Contains(text) && Regex.IsMatch(l, @"\[\d+\]"));
-            return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
+            return NumberOf(screen.Split('\n').First(l => l.Contains(text) && Regex.IsMatch(l, @"\[\d+\]")));
         }
 
         /// <summary>The touchable line after the one that holds the text (a field after its name).</summary>
@@ -42,8 +41,7 @@ namespace LorvaVik.Tests
         {
             var lines = screen.Split('\n');
             int i = Array.FindIndex(lines, l => l.Contains(text));
-            var line = lines.Skip(i + 1).First(l => Regex.IsMatch(l, @"\[\d+\]"));
-            return int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
+            return NumberOf(lines.Skip(i + 1).First(l => Regex.IsMatch(l, @"\[\d+\]")));
         }
 
         /// <summary>Shows the screen until it satisfies the condition.</summary>
@@ -81,9 +79,10 @@ namespace LorvaVik.Tests
         {
             var lines = screen.Split('\n');
             int i = Array.FindIndex(lines, l => l.Contains(text));
-            var row = lines.Take(i).Last(l => Regex.IsMatch(l, @"\[\d+\] row"));
-            return int.Parse(Regex.Match(row, @"\[(\d+)\]").Groups[1].Value);
+            return NumberOf(lines.Take(i).Last(l => Regex.IsMatch(l, @"\[\d+\] row")));
         }
+
+        static int NumberOf(string line) => int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
 
         /// <summary>Taps the controller in the finder and waits until its settings are read.</summary>
         public static string Connect(Controller controller)

@@ -50,7 +50,6 @@ namespace LorvaVik.Tests
             Assert.Contains(shown, screen);
             Assert.DoesNotContain(notShown, screen);
             Assert.Contains("64 ", screen);
-            Assert.Contains(new[] { "#R;CA0;$", "#R;spd;$", "#R;sum;$", "#R;T;$", "#R;CA1;$", "~~~###~~~" }, f => controller.Received.Contains(f));
             Assert.All(new[] { "#R;CA0;$", "#R;spd;$", "#R;sum;$", "#R;T;$", "#R;CA1;$", "~~~###~~~" }, f => Assert.Contains(f, controller.Received));
         }
 
