@@ -1,12 +1,16 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using LorvaVik.Headless;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: LorvaVik.Tests.NoCrash]
 
 namespace LorvaVik.Tests
 {
@@ -23,7 +27,14 @@ namespace LorvaVik.Tests
             get
             {
                 lock (gate)
-                    if (Host.Screen == null) Host.Start(Host.DefaultControllers());
+                    if (Host.Screen == null)
+                    {
+                        // The host logs under the working folder; each run starts with none of an
+                        // earlier run's files.
+                        var logs = Path.Combine(Directory.GetCurrentDirectory(), "LOGS");
+                        if (Directory.Exists(logs)) Directory.Delete(logs, true);
+                        Host.Start(Host.DefaultControllers());
+                    }
                 return Host.Screen;
             }
         }
@@ -108,5 +119,24 @@ namespace LorvaVik.Tests
         }
 
         public static Controller ControllerOf(Variant variant) => (Screen != null ? Host.Controllers : null).First(c => c.Variant == variant && !c.Silent);
+    }
+
+    /// <summary>A test fails when the UI thread crashed while it ran.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class NoCrashAttribute : BeforeAfterTestAttribute
+    {
+        int before;
+
+        public override void Before(MethodInfo methodUnderTest) => before = Host.Ui?.Crashes.Count ?? 0;
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            var ui = Host.Ui;
+            if (ui == null) return;
+            // What is still queued on the UI thread belongs to this test too.
+            SpinWait.SpinUntil(() => ui.IsIdle, 10000);
+            lock (ui.Crashes)
+                Assert.True(ui.Crashes.Count == before, "The UI thread crashed:\n" + string.Join("\n", ui.Crashes.Skip(before)));
+        }
     }
 }

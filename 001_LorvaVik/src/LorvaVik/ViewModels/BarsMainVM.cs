@@ -620,7 +620,7 @@ namespace LorvaVik.ViewModels
 
         /// <summary>
         /// Periodic poll answer. It restarts the timer only when needsteps is still true at the
-        /// end. Any failure clears needsteps and rethrows, which stops polling.
+        /// end. Any failure clears needsteps, which stops polling.
         /// </summary>
         private void OnJobPing(object arg1, string arg2)
         {
@@ -681,8 +681,7 @@ namespace LorvaVik.ViewModels
                     bm.DT.Pingactiv = false;
                     App.mainQueue.needsteps = false;
                     App.logger.Error($"Ping_" + res);
-                    // This throw lands in the catch below, which resets the state again and throws
-                    // a new exception.
+                    // This throw lands in the catch below, which resets the state again and returns.
                     throw new InvalidOperationException("Ping_ ");
                 }
                 App.logger.Debug($"needsteps  " + App.mainQueue.needsteps);
@@ -694,7 +693,7 @@ namespace LorvaVik.ViewModels
                 bm.DT.SignalStrength = 0;
                 App.mainQueue.needsteps = false;
                 App.logger.Error($"Ping " + arg2);
-                throw new InvalidOperationException("Ping_ ");
+                return;
             }
             if (App.mainQueue.needsteps)
                 App.mainQueue.startTimer();

@@ -49,6 +49,8 @@ namespace LorvaVik.Droid
       Window.AddFlags(WindowManagerFlags.KeepScreenOn | WindowManagerFlags.ShowWhenLocked | WindowManagerFlags.TurnScreenOn | WindowManagerFlags.DismissKeyguard);
 
       Xamarin.Essentials.Platform.Init(this, savedInstanceState);
+      // The log folder sits in shared storage, which needs this permission granted at run time.
+      _ = Permissions.RequestAsync<Permissions.StorageWrite>();
       
       Xamarin.Forms.Forms.Init(this, savedInstanceState);
       Material.Init(this, savedInstanceState);
