@@ -2,6 +2,7 @@
 // the serial link, as the wire format in shared/PLAN.md says, and keeps its settings and clock in
 // memory, so that a write is seen by the next read.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -44,8 +45,8 @@ namespace LorvaVik.Headless
         public bool Channel2 { get; set; }
         /// <summary>A silent controller answers nothing, as one out of reach.</summary>
         public bool Silent { get; set; }
-        /// <summary>Every frame received, in order.</summary>
-        public List<string> Received { get; } = new List<string>();
+        /// <summary>Every frame received, in order; a test may read it while the link adds to it.</summary>
+        public ConcurrentQueue<string> Received { get; } = new ConcurrentQueue<string>();
 
         /// <summary>The identity the handshake answers, with the variant's model string.</summary>
         public string Identity => "SIMCOM SPP " + (Variant == Variant.R1 ? "BARS-2020R1" : Variant == Variant.AC ? "BARS-2020AC" : "BARS-2020");
@@ -54,7 +55,7 @@ namespace LorvaVik.Headless
         public byte[] Receive(byte[] frame)
         {
             string text = Cp1251.GetString(frame);
-            lock (Received) Received.Add(text);
+            Received.Enqueue(text);
             string answer = null;
             if (!Silent)
             {

@@ -96,10 +96,11 @@ namespace LorvaVik.Tests
             Phone.Do("pick " + Phone.NumberAfter(page, "Проверка") + " 2");
             list = Phone.Do("back");
 
+            controller.Received.Clear();
             Phone.Do("tap " + Phone.Number(list, "Записать"));
             Assert.Contains("Записать настройки прибора?", Phone.Screen.Render());
             Phone.Do("yes");
-            list = Phone.WaitFor(s => !s.Contains("Loading:") && !s.Contains("<ApplicationInsights_200x1_0.png>") && controller.Received.Count(f => f == "#R;CA0;$") >= 2);
+            list = Phone.WaitFor(s => !s.Contains("Loading:") && !s.Contains("<ApplicationInsights_200x1_0.png>") && controller.Received.Contains("#R;CA0;$"));
             Assert.Equal(("10.1.2.3", "3001"), (controller.Settings["CSI2"], controller.Settings["CSP1"]));
             Assert.Equal((6 + 48).ToString(), controller.Spd);
             Assert.Contains(controller.Received, f => f.StartsWith("#W;CA1;CI0="));
