@@ -1361,7 +1361,10 @@ namespace LorvaVik.Drivers
         public void ReadCA1Compleat()
         {
             App.logger.Debug("Read CA1 Completed");
-            Xamarin.Forms.MessagingCenter.Send<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobCA1.ToString(), wbuffer);
+            // The handler fills the screens' models, so it runs on the UI thread, which applies their
+            // bindings. The chain waits for it, and a failure in it still stops the chain.
+            Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
+                Xamarin.Forms.MessagingCenter.Send<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobCA1.ToString(), wbuffer)).Wait();
         }
 
         /// <summary>
