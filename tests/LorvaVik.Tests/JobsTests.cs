@@ -36,6 +36,8 @@ namespace LorvaVik.Tests
             page = Open(page, "Канал 1");
             page = Phone.Do("set " + Phone.NumberAfter(page, "IP адрес:") + " 300.1.1.1");
             Assert.Contains("Не верный IP адрес.", page);
+            page = Phone.Do("set " + Phone.NumberAfter(page, "IP адрес:") + " 10.1.2.3.4");
+            Assert.Contains("Не верный IP адрес.", page);
             page = Phone.Do("set " + Phone.NumberAfter(page, "Порт:") + " 70000");
             Assert.Contains("Мин 10; Макс 65535.", page);
             page = Phone.Do("back");
@@ -109,13 +111,32 @@ namespace LorvaVik.Tests
         }
 
         [Fact]
+        public void Write_checks_the_second_input_and_a_disconnect_resets_it()
+        {
+            var page = Open(Phone.Connect(Phone.ControllerOf(Variant.AC)), "Дискретный вход 2");
+            page = Phone.Do("set " + Phone.NumberAfter(page, "Текст SMS") + " Тревога");
+            Assert.Contains("Не корректный формат.", page);
+            var list = Phone.Do("back");
+            Phone.Do("tap " + Phone.Number(list, "Записать"));
+            Assert.Contains("Настройки содержат ошибки.", Phone.Screen.Render());
+            Phone.Do("yes");
+
+            // A variant without the second input writes once the disconnect has reset it.
+            list = Phone.Connect(Phone.ControllerOf(Variant.mini));
+            Phone.Do("tap " + Phone.Number(list, "Записать"));
+            Assert.Contains("Записать настройки прибора?", Phone.Screen.Render());
+            Phone.Do("no");
+        }
+
+        [Fact]
         public void DateTime_reads_the_controllers_clock_and_sets_it_to_the_phones()
         {
             var controller = Phone.ControllerOf(Variant.mini);
             controller.ClockOffset = TimeSpan.FromDays(-400);
             var page = Open(Phone.Connect(controller), "Дата и время");
             Phone.Do("tap " + Phone.Number(page, "Запрос времени"));
-            Phone.WaitFor(s => s.Contains(controller.Clock.ToString("dd.MM.yyyy")) && !s.Contains("Loading:"));
+            // The buttons come back once the request has closed its dialog.
+            Phone.WaitFor(s => s.Contains(controller.Clock.ToString("dd.MM.yyyy")) && !s.Contains("Loading:") && !s.Contains("(not enabled)"));
 
             Phone.Do("tap " + Phone.Number(page, "Синхронизация времени"));
             page = Phone.WaitFor(s => s.Contains(DateTime.Now.ToString("dd.MM.yyyy")) && !s.Contains("Loading:"));

@@ -55,14 +55,35 @@ namespace LorvaVik.Tests
         }
 
         [Theory]
-        [InlineData("2,5", true)]
-        [InlineData("10,5", false)]
-        [InlineData("2,", false)]
-        public void FloatRangeValidator_checks_the_range(string text, bool valid)
+        [InlineData("2,5", true, 2.5f)]
+        [InlineData("10,5", false, 1f)]
+        [InlineData("2,", false, 1f)]
+        public void FloatRangeValidator_checks_the_range_and_takes_the_comma_whatever_the_culture(string text, bool valid, float value)
         {
-            var r = Type(new FloatContent(1f, "Порог", 0f, 10f, 0), new FloatRangeValidator(), text);
+            var content = new FloatContent(1f, "Порог", 0f, 10f, 0);
+            var r = Type(content, new FloatRangeValidator(), text);
             Assert.Equal(valid, r.valid);
             Assert.Equal(!valid, r.hasError);
+            Assert.Equal(value, content.Value);
+        }
+
+        public static TheoryData<Behavior<Entry>> EntryValidators => new TheoryData<Behavior<Entry>>
+        {
+            new IDBARSValidator(), new IPValidator(), new PhoneValidator(), new RangeValidator(), new SMSAllertValidator(),
+        };
+
+        [Theory]
+        [MemberData(nameof(EntryValidators))]
+        public void A_validator_on_an_entry_without_its_content_only_repaints(Behavior<Entry> validator)
+        {
+            var color = Host.Ui.Invoke(() =>
+            {
+                var entry = new Entry();
+                entry.Behaviors.Add(validator);
+                entry.Text = "1";
+                return entry.TextColor;
+            });
+            Assert.Equal(Color.Red, color);
         }
     }
 }

@@ -62,13 +62,13 @@ namespace App2
         }
 
         /// <summary>
-        /// The dialog is not awaited, so onClosed runs right after the dialog opens.
+        /// onClosed runs once the dialog has been closed.
         /// </summary>
         public void ShowAlert(string title, string message, Action onClosed = null)
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                MaterialDialog.Instance.ConfirmAsync(message: message,
+                await MaterialDialog.Instance.ConfirmAsync(message: message,
                     title: title,
                     acceptButtonText: "Принять",
                     configuration: alertDialogConfiguration);

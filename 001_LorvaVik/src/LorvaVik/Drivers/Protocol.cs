@@ -1116,6 +1116,8 @@ namespace LorvaVik.Drivers
                 if (WorkProc.CancellationPending)
                 {
                     App.logger.Warn("команда отменена");
+                    // A byte may already have shortened the timeout to 500 ms; the caller's is put back.
+                    Xamarin.Forms.DependencyService.Get<ISyncSPPBth>().TimeOut = timeout;
                     return "";
                 }
                 byte b = 0;

@@ -57,10 +57,9 @@ namespace LorvaVik.Queues
         {
             if (_jobs == null) return;
             if (_jobs.Count == 0) return;
-            // CompleteAdding lets the worker's enumeration end once it has drained the remaining
-            // items.
-            _jobs.CompleteAdding();
-            _jobs.Dispose();
+            // Only the pending jobs are taken out; the worker keeps consuming the same collection,
+            // so later jobs still run.
+            while (_jobs.TryTake(out aJob job)) { }
         }
 
         public void OnStop()

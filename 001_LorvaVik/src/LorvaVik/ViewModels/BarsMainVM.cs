@@ -540,6 +540,7 @@ namespace LorvaVik.ViewModels
             App.mainQueue.StopTimer();
             App.mainQueue.Arg = _arg;
             dialog = UserDialogs.Instance.Loading("Чтение настроек 2/5", null, null, true);
+            commandnum = 1;
             App.mainQueue.needsteps = false;
             App.mainQueue.GetBase(_arg);
         }
@@ -891,6 +892,7 @@ namespace LorvaVik.ViewModels
             }
             App.logger.Info($"Read Time End");
             App.logger.Trace("JobReadTime Header");
+            time = arg;
             string res = arg;
             var bm = App.container.Resolve<BarsVM>();
             if (res.Contains("#Y;"))
@@ -974,8 +976,7 @@ namespace LorvaVik.ViewModels
                 bm.CH2.SetPars2(paramP.parsmap_3);
                 bm.APN.SetPars(paramP.parsmap_3);
                 bm.CSD.SetPars(paramP.parsvalue3);
-                // time is never assigned in this class, so this parses whatever the field holds,
-                // which may be null.
+                // time holds the clock answer that OnReadTime_2 stored in this read.
                 bm.DT.Dtime = paramP.TimePars(time);
                 if (R1)
                     bm.PM.SetPars(paramP.parsmap_3);
@@ -983,9 +984,10 @@ namespace LorvaVik.ViewModels
                 Header = "Bars02_" + paramP.Getparsvalue1("BSN");
 
             }
-            catch
+            catch (Exception ex)
             {
-                throw new InvalidOperationException("Read CA1 Break empty");
+                App.logger.Error(ex, "Read CA1 Break");
+                throw new InvalidOperationException("Read CA1 Break", ex);
             }
 
 

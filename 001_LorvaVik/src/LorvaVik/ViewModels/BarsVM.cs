@@ -51,14 +51,15 @@ namespace LorvaVik.ViewModels
         {
             Boolean haserror = false;
 
-            // Non-short-circuit OR, so every section's HasError getter runs. DI2 and DT are not in
-            // this list.
+            // Non-short-circuit OR, so every section's HasError getter runs. DT is not in this
+            // list.
             haserror = haserror |
             AdminVM.HasError |
             scheduleModel.HasError |
             timsModel.HasError |
             Smsm.HasError |
             DI.HasError |
+            DI2.HasError |
             CH1.HasError |
             CH2.HasError |
             APN.HasError |
@@ -70,7 +71,7 @@ namespace LorvaVik.ViewModels
 
 
         /// <summary>
-        /// Resets each section to its defaults. DI2 is not reset here.
+        /// Resets each section to its defaults.
         /// </summary>
         internal void Clear()
         {
@@ -79,6 +80,7 @@ namespace LorvaVik.ViewModels
             timsModel.Clear();
             Smsm.Clear();
             DI.Clear();
+            DI2.Clear();
             CH1.Clear();
             CH2.Clear();
             APN.Clear();

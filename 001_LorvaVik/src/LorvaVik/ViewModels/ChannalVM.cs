@@ -286,12 +286,11 @@ namespace LorvaVik.ViewModels
             IP1.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI0)));
             IP2.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI1)));
             Phone.SetValue_n(Getparsvalue1(__Values, nameof(Params.CD0)));
-            // If TryParse fails it writes 0 to tPort, so this default of 2780 only holds if the
-            // call throws. A missing or malformed port becomes 0.
+            // A missing or malformed port keeps the default of 2780.
             int tPort = 2780;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP0)), out tPort);
+                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP0)), out tPort)) tPort = 2780;
             }
             catch
             { }
@@ -313,7 +312,7 @@ namespace LorvaVik.ViewModels
             int tCTC = 200;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC0)), out tCTC);
+                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC0)), out tCTC)) tCTC = 200;
             }
             catch
             { }
@@ -349,7 +348,7 @@ namespace LorvaVik.ViewModels
             int tPort = 2780;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP1)), out tPort);
+                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP1)), out tPort)) tPort = 2780;
             }
             catch
             { }
@@ -369,7 +368,7 @@ namespace LorvaVik.ViewModels
             int tCTC = 200;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC1)), out tCTC);
+                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC1)), out tCTC)) tCTC = 200;
             }
             catch
             { }

@@ -53,8 +53,8 @@ namespace LorvaVik.ViewModels
             set
             {
 
-                // An empty or null value is ignored, so Clear() leaves the last shown time in
-                // place.
+                // An empty or null value is ignored, so a reply that does not parse leaves the last
+                // shown time in place; Clear() empties the field itself.
                 if (!String.IsNullOrEmpty(value))
                 {
                     _Dtime = value;
@@ -83,7 +83,8 @@ namespace LorvaVik.ViewModels
 
         internal void Clear()
         {
-            Dtime = "";
+            _Dtime = "";
+            OnPropertyChanged(() => Dtime);
         }
 
         int _SignalStrength;
@@ -213,6 +214,8 @@ namespace LorvaVik.ViewModels
             App.mainQueue.StopTimer();
 
 
+            // A sync whose reply never came left its subscription; only one handler is kept.
+            MessagingCenter.Unsubscribe<object, string>(this, EventPoolAllowedEvents.JobTime2.ToString());
             MessagingCenter.Subscribe<object, string>(this, EventPoolAllowedEvents.JobTime2.ToString(), OnReadTime2);
 
             UserDialogs.Instance.ShowLoading(WRITE_2, MaskType.Black);

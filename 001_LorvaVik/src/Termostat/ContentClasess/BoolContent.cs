@@ -168,6 +168,7 @@ namespace Termostat.ContentClasess
             Content2 = Copy.Content2;
             NeedShowLamp = Copy.NeedShowLamp;
             OnlyOneStep = true;
+            tapCommand = new Xamarin.Forms.Command(this.OnTapped);
         }
 
         /// <summary>

@@ -71,6 +71,8 @@ namespace Termostat.ContentClasess
             OnlyOneStep = false;
             Format = "{0}";
             _description = "";
+            UndoValue = new Stack<T>();
+            RedoValue = new Stack<T>();
             // Both commands always report they can execute, so Undo and Redo guard themselves with
             // Count1 and Count2.
             CMD_Redo = new CommandSample.DelegateCommand(OnCMD_Redo, CanExecute);
@@ -93,14 +95,14 @@ namespace Termostat.ContentClasess
         }
 
         /// <summary>
-        /// Copies the delegates from the source, so the copy's change message and formatted strings
-        /// are built by the source's methods, not by its own.
+        /// The delegates point at the copy's own methods, so its change message and formatted
+        /// strings are built from its own values, not the source's.
         /// </summary>
         public EXTContent(EXTContent<T> Copy)
         {
-            FunctionOnchengedmsg = Copy.FunctionOnchengedmsg;
-            FunctionStrGetPreVal = Copy.FunctionStrGetPreVal;
-            FunctionStrGetVal = Copy.FunctionStrGetVal;
+            FunctionOnchengedmsg = Onchengedmsg;
+            FunctionStrGetPreVal = StrGetPreVal;
+            FunctionStrGetVal = StrGetVal;
             UndoValue = new Stack<T>();
             RedoValue = new Stack<T>();
             // The empty stacks created just above are replaced by these clones.
@@ -187,6 +189,8 @@ namespace Termostat.ContentClasess
                 RedoValue.Clear();
                 BasicPValue = tmp1;
                 BasicValue = tmp2;
+                // The current value goes back first: PrevValue's change message reads it.
+                RedoValue.Push(tmp2);
                 // PrevValue pushes onto the now empty UndoValue, so the undo stack ends up with a
                 // single item.
                 PrevValue = tmp1;
@@ -585,8 +589,7 @@ namespace Termostat.ContentClasess
             }
         }
         /// <summary>
-        /// Restores the two basic values as the only history. Only StrValue raises a change here,
-        /// and its backing text is not recomputed.
+        /// Restores the two basic values as the only history; the text and HasChanged follow them.
         /// </summary>
         public void Clear()
         {
@@ -594,6 +597,8 @@ namespace Termostat.ContentClasess
             RedoValue.Clear();
             UndoValue.Push(BasicPValue);
             RedoValue.Push(BasicValue);
+            HasChanged = !EqualityComparer<T>.Default.Equals(BasicPValue, BasicValue);
+            _StrValue = StrGetVal();
             OnPropertyChanged(() => StrValue);
         }
         /// <summary>
@@ -608,6 +613,7 @@ namespace Termostat.ContentClasess
             RedoValue.Clear();
             BasicPValue = tmp1;
             BasicValue = tmp2;
+            RedoValue.Push(tmp2);
             PrevValue = tmp1;
             push(tmp2);
             OnPropertyChanged(() => StrValue);

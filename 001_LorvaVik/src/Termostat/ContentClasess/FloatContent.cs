@@ -170,9 +170,11 @@ namespace Termostat.ContentClasess
             _BasicValue = Val;
             SetValue(Val);
             // Goes through the PrevValue setter, so HasChanged is raised when Prev differs from
-            // Val. Min and Max stay 0 in this constructor, so any other value fails validation.
+            // Val.
             PrevValue = Prev;
             _Name = name;
+            _Min = float.MinValue;
+            _Max = float.MaxValue;
             Format = "{0:#0.##}";
             indexarray = __indexarray;
             _StrValue = StrGetVal();
@@ -354,7 +356,7 @@ namespace Termostat.ContentClasess
             NumberStyles style = NumberStyles.Currency;
             if (!float.TryParse(fstring, style, provider, out fValue))
                 return value;
-            string outstring = string.Format(_Format, fValue);
+            string outstring = string.Format(provider, _Format, fValue);
             if (!Char.IsDigit(fstring.Last()))
                 return value;
             return outstring;

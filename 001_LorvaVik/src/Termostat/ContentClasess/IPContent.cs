@@ -52,9 +52,9 @@ namespace Termostat.ContentClasess
                 // Anything other than digits and dots is rejected, including spaces.
                 if (Prep != clean)
                 { prep = error = "Есть запрещенные символы"; return prep; }
-                // The pattern checks each octet against 0 to 255. With word boundaries and no
-                // anchors, an address inside longer text also matches, for example "1.2.3.4.5".
-                Regex check = new Regex("\\b(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\\b");
+                // The pattern checks each octet against 0 to 255 and is anchored, so the whole text
+                // must be the address: "1.2.3.4.5" fails.
+                Regex check = new Regex("^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$");
                 if (!check.IsMatch(Prep))
                 { prep = error = "Не верный IP адрес."; return prep; }
 

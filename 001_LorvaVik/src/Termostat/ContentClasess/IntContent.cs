@@ -244,6 +244,9 @@ namespace Termostat.ContentClasess
             RedoValue = new Stack<int>();
             _BasicValue = Val;
             _Name = name;
+            _Min = int.MinValue;
+            _Default1 = _Min;
+            _Max = int.MaxValue;
             indexarray = __indexarray;
             SetValue(Val);
             PrevValue = Prev;
@@ -266,6 +269,9 @@ namespace Termostat.ContentClasess
             RedoValue = new Stack<int>();
             _BasicValue = Val;
             _Name = name;
+            _Min = int.MinValue;
+            _Default1 = _Min;
+            _Max = int.MaxValue;
             indexarray = __indexarray;
             SetValue(Val);
             PrevValue = Prev;

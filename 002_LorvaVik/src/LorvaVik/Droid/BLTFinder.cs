@@ -93,8 +93,8 @@ namespace LorvaVik.Droid
 
     /// <summary>
     /// Connects to the first bonded device whose name contains the given text, ignoring case.
-    /// Returns false for no adapter, a disabled adapter, no match or a failed connect. A null name
-    /// throws.
+    /// Returns false for no adapter, a disabled adapter, no match or a failed connect. A bonded
+    /// device whose name is not known yet is skipped; a null name argument throws.
     /// </summary>
     public bool Open(string name)
     {
@@ -111,7 +111,7 @@ namespace LorvaVik.Droid
       }
       foreach (BluetoothDevice dev in BtAdapter.BondedDevices)
       {
-        if (dev.Name.ToUpper().IndexOf(name.ToUpper()) >= 0)
+        if (dev.Name != null && dev.Name.ToUpper().IndexOf(name.ToUpper()) >= 0)
         {
           btDev = dev;
           break; // Если устройство по имени найдено - выходим из цикла.
@@ -125,6 +125,8 @@ namespace LorvaVik.Droid
       //popular id
       var idBT = "00001101-0000-1000-8000-00805f9b34fb";//цифры вставляются из UUID модуля HC-05
       Java.Util.UUID id = Java.Util.UUID.FromString(idBT);
+      // A socket from an earlier Open is closed before it is replaced.
+      Close();
       // The insecure socket does not require an authenticated, encrypted link.
       if (Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.GingerbreadMr1)
       {
@@ -146,6 +148,7 @@ namespace LorvaVik.Droid
       }
       catch (Exception e)
       {
+        BthSocket.Close();
         return false;
       }
       return true;

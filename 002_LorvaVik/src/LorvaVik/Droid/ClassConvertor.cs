@@ -45,7 +45,8 @@ namespace LorvaVik.Common
         {
             value.Name = val.Name;
             value.Address = val.Address;
-            value.Guids = val.GetUuids().ToString();
+            // The service UUIDs as text; a device with no cached UUIDs gives an empty string.
+            value.Guids = string.Join<Android.OS.ParcelUuid>(",", val.GetUuids() ?? new Android.OS.ParcelUuid[0]);
             return value;
         }
     }

@@ -67,7 +67,7 @@ namespace App2.Common.Behaviors
             catch (Exception)
             {
                 ((Entry)sender).TextColor = IsValid ? Color.Default : Color.Red;
-                ((Termostat.ContentClasess.IDBARSContent)((Xamarin.Forms.Entry)sender).BindingContext).HasError = !IsValid;
+                if (((Entry)sender).BindingContext is Termostat.ContentClasess.IDBARSContent content) content.HasError = !IsValid;
             }
         }
 

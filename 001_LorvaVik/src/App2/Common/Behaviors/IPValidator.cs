@@ -50,7 +50,7 @@ namespace App2.Common.Behaviors
             catch (Exception)
             {
                 ((Entry)sender).TextColor = IsValid ? Color.Default : Color.Red;
-                ((Termostat.ContentClasess.IPContent)((Xamarin.Forms.Entry)sender).BindingContext).HasError = !IsValid;
+                if (((Entry)sender).BindingContext is Termostat.ContentClasess.IPContent content) content.HasError = !IsValid;
             }
         }
 

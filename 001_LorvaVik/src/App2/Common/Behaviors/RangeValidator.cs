@@ -65,7 +65,7 @@ namespace App2.Common.Behaviors
             catch (Exception)
             {
                 ((Entry)sender).TextColor = IsValid ? Color.Default : Color.Red;
-                ((Termostat.ContentClasess.IntContent)((Xamarin.Forms.Entry)sender).BindingContext).HasError = !IsValid;
+                if (((Entry)sender).BindingContext is Termostat.ContentClasess.IntContent content) content.HasError = !IsValid;
             }
         }
 

@@ -66,7 +66,7 @@ namespace App2.Common.Behaviors
             catch (Exception)
             {
                 ((Entry)sender).TextColor = IsValid ? Color.Default : Color.Red;
-                ((Termostat.ContentClasess.SMSAllertContent)((Xamarin.Forms.Entry)sender).BindingContext).HasError = !IsValid;
+                if (((Entry)sender).BindingContext is Termostat.ContentClasess.SMSAllertContent content) content.HasError = !IsValid;
             }
         }
 

@@ -31,10 +31,6 @@ namespace LorvaVik.Queues.Jobs
         {
             this.argument = _argument;
             ActionWrappers_ = Start;
-            // With an argument, Ping_2 already runs here on the constructing thread, and runs
-            // again when the queue worker invokes the job.
-            Start();
-            
         }
     }
 }
