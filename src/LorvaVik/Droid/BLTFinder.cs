@@ -100,7 +100,6 @@ namespace LorvaVik.Droid
     {
       BluetoothDevice btDev = null;
       Android.Bluetooth.BluetoothAdapter BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
-      BtAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
       if (BtAdapter == null)
       {
         return false;

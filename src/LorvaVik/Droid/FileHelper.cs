@@ -14,11 +14,9 @@ namespace LorvaVik.Droid
     [Obsolete]
     public string GetDocumentPath()
     {
-      string dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-      // Replaces the first value. Every "Documents" in the path becomes the log folder, e.g.
-      // /storage/emulated/0/Documents becomes /storage/emulated/0/JaldeNo/BARS_BLT/LOGS/, with a
-      // trailing slash.
-      dir = global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryDocuments).AbsolutePath;
+      // Every "Documents" in the path becomes the log folder, e.g. /storage/emulated/0/Documents
+      // becomes /storage/emulated/0/JaldeNo/BARS_BLT/LOGS/, with a trailing slash.
+      string dir = global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryDocuments).AbsolutePath;
       dir =dir.Replace("Documents", "JaldeNo/BARS_BLT/LOGS/");
       // If creation fails, the path is still returned.
       try
@@ -63,7 +61,7 @@ namespace LorvaVik.Droid
     /// <summary>
     /// Same as ClearDoc but without the success log, for bulk deletion.
     /// </summary>
-    public bool ClearDoc_1(string Path)
+    public bool ClearDocQuietly(string Path)
     {
       if (File.Exists(Path))
       {
@@ -97,7 +95,7 @@ namespace LorvaVik.Droid
         bool res = true;
         foreach (string enFile in enFiles)
         {
-          res &= ClearDoc_1(enFile);
+          res &= ClearDocQuietly(enFile);
         }
         return res;
       }

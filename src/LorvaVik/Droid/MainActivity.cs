@@ -154,8 +154,7 @@ namespace LorvaVik.Droid
       }
 
       var model = App.container.Resolve<BarsVM>();
-      string tmp = "OnRestoreInstanceState"; // Позиция для отладки !!!
-      App.logger?.Debug(tmp);
+      App.logger?.Debug("OnRestoreInstanceState"); // Позиция для отладки !!!
 
 
     }

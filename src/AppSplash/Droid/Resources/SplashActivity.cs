@@ -32,8 +32,6 @@ namespace AppSplash.Droid.Resources
       UserDialogs.Init(this);
       versionInfo.Text = AppInfo.Name + " " + VersionTracking.CurrentVersion + "." + VersionTracking.CurrentBuild;
       versionInfo.TextAlignment = Android.Views.TextAlignment.ViewEnd;
-
-      var backgroundThread = new Task(() => { SimulateStartup(); });
     }
 
     protected override void OnResume()
