@@ -15,7 +15,7 @@ namespace LorvaVik.Tests
             var value = Host.Ui.Invoke(() =>
             {
                 var content = new EXTContent<int>();
-                content.SetValue_n(3);
+                content.ResetTo(3);
                 content.Value = 5;
                 content.Unchanged();
                 content.Value = 7;

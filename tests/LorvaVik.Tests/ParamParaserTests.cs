@@ -25,25 +25,25 @@ namespace LorvaVik.Tests
         public void The_four_blocks_parse_into_what_the_sections_read()
         {
             var p = Parsed(0);
-            Assert.Equal("Склад 1", p.parsmap_3["CBN"]);
-            Assert.Equal("a=b", p.Getparsvalue1("CGP"));
-            Assert.Null(p.Getparsvalue1("CD0"));
-            Assert.Equal(new List<int> { 8, 30 }, p.parsShedule(p.Getparsvalue1("CTU")));
-            Assert.Equal(new List<string> { "5", "1", "Открыто" }, p.parsvalue2);
+            Assert.Equal("Склад 1", p.settingValues["CBN"]);
+            Assert.Equal("a=b", p.Getparsvalue("CGP"));
+            Assert.Null(p.Getparsvalue("CD0"));
+            Assert.Equal(new List<int> { 8, 30 }, p.parsShedule(p.Getparsvalue("CTU")));
+            Assert.Equal(new List<string> { "5", "1", "Открыто" }, p.inputValues);
             // CGG, RS, then 9600 baud, even parity, two stop bits from code 99.
-            Assert.Equal(new List<int> { 0, 1, 9600, 1, 1 }, p.parsvalue3);
+            Assert.Equal(new List<int> { 0, 1, 9600, 1, 1 }, p.csdValues);
         }
 
         [Fact]
         public void Mode_1_also_takes_the_second_input()
         {
-            Assert.Equal(new List<string> { "5", "1", "Открыто", "7", "0", "" }, Parsed(1).parsvalue2);
+            Assert.Equal(new List<string> { "5", "1", "Открыто", "7", "0", "" }, Parsed(1).inputValues);
         }
 
         [Fact]
         public void Nothing_is_read_before_a_parse()
         {
-            Assert.Null(new ParamParaser().Getparsvalue1("BSN"));
+            Assert.Null(new ParamParaser().Getparsvalue("BSN"));
         }
 
         [Fact]
@@ -58,13 +58,13 @@ namespace LorvaVik.Tests
                     {
                         var code = Host.Ui.Invoke(() =>
                         {
-                            csd.Baudrate.SetValue_n(baud);
-                            csd.Parity.SetValue_n(parity);
-                            csd.Bitn.SetValue_n(bits);
+                            csd.Baudrate.ResetTo(baud);
+                            csd.Parity.ResetTo(parity);
+                            csd.Bitn.ResetTo(bits);
                             return main.CreateBlock2();
                         });
                         var p = Parsed(0, code);
-                        Assert.Equal(new[] { baud, parity, bits }, p.parsvalue3.GetRange(2, 3));
+                        Assert.Equal(new[] { baud, parity, bits }, p.csdValues.GetRange(2, 3));
                     }
         }
 

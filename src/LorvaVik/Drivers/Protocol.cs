@@ -1853,10 +1853,10 @@ namespace LorvaVik.Drivers
         public void Write_Time()
         {
 
-            DateTime t_t_1 = DateTime.Now;
-            string send_t_1 = t_t_1.Day.ToString() + "-" + t_t_1.Month.ToString() + "-" + t_t_1.Year.ToString() + "-" + t_t_1.Hour.ToString() + "-" + t_t_1.Minute.ToString() + "-" + t_t_1.Second.ToString();
+            DateTime now = DateTime.Now;
+            string sendTime = now.Day.ToString() + "-" + now.Month.ToString() + "-" + now.Year.ToString() + "-" + now.Hour.ToString() + "-" + now.Minute.ToString() + "-" + now.Second.ToString();
 
-            bool result = WriteValue("T", send_t_1);
+            bool result = WriteValue("T", sendTime);
             App.logger.Trace(result);
         }
         public void WriteTimeCompleat()
@@ -1934,9 +1934,9 @@ namespace LorvaVik.Drivers
         }
         private void _WriteT()
         {
-            DateTime t_t_1 = DateTime.Now;
-            string send_t_1 = t_t_1.Day.ToString() + "-" + t_t_1.Month.ToString() + "-" + t_t_1.Year.ToString() + "-" + t_t_1.Hour.ToString() + "-" + t_t_1.Minute.ToString() + "-" + t_t_1.Second.ToString();
-            bool result = WriteValue("T", send_t_1);
+            DateTime now = DateTime.Now;
+            string sendTime = now.Day.ToString() + "-" + now.Month.ToString() + "-" + now.Year.ToString() + "-" + now.Hour.ToString() + "-" + now.Minute.ToString() + "-" + now.Second.ToString();
+            bool result = WriteValue("T", sendTime);
             App.logger.Trace(result);
 
         }

@@ -17,11 +17,11 @@ namespace LorvaVik.ViewModels
     public  class APN_VM:BaseViewModel
     {
         /// <summary>
-        /// One slot per item in Values, indexed by the item's indexarray_2; must stay the same
+        /// One slot per item in Values, indexed by the item's ArrayIndex; must stay the same
         /// length as Values.
         /// </summary>
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
 
         public IEXTContent[] Values;
 
@@ -38,15 +38,15 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal  void  SetPars (Dictionary<string, string> __Values)
         {
-            CGA.SetValue_n(Getparsvalue1(__Values, "CGA"));
-            CGP.SetValue_n(Getparsvalue1(__Values, "CGP"));
+            CGA.ResetTo(Getparsvalue(__Values, "CGA"));
+            CGP.ResetTo(Getparsvalue(__Values, "CGP"));
            
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged(); Values[i].TruncateHistory();
                
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -54,13 +54,13 @@ namespace LorvaVik.ViewModels
         /// Returns a trimmed value, or an empty string when the key is absent; a missing key only
         /// logs a warning and never throws.
         /// </summary>
-        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        internal string Getparsvalue(Dictionary<string, string> settingValues, string v)
         {
             string  sval = "";   // undefined
 
             try
             {
-                if (!parsmap_3.TryGetValue(v, out sval))
+                if (!settingValues.TryGetValue(v, out sval))
                 {
                     App.logger.Warn($"Параметр {v} не найден");
                 }
@@ -79,8 +79,8 @@ namespace LorvaVik.ViewModels
         {
             Title = LorvaVik.Properties.Resources.TITLE2;
 
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
 
             Values = new IEXTContent[count];
 
@@ -89,7 +89,7 @@ namespace LorvaVik.ViewModels
 
         private void onCreate()
         {
-            // The third constructor argument is the index used to set HASError_2 and HASChanged_2,
+            // The third constructor argument is the index used to set ErrorFlags and ChangedFlags,
             // so it must match the array slot.
             Values[0] = new CGAContent("internet.beeline.ru", "Точка доступа оператора", 0); 
             (Values[0] as CGAContent).OnlyOneStep = true;
@@ -107,15 +107,15 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            CGA.SetValue_n("internet.beeline.ru"); 
-            CGP.SetValue_n("");
+            CGA.ResetTo("internet.beeline.ru"); 
+            CGP.ResetTo("");
          
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged(); Values[i].TruncateHistory();
               
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -124,7 +124,7 @@ namespace LorvaVik.ViewModels
             IEXTContent iEXTContent = sender as IEXTContent;
             // The sender must be an IEXTContent whose index lies in range, otherwise this line
             // throws.
-            HASError_2[iEXTContent.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[iEXTContent.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
@@ -132,7 +132,7 @@ namespace LorvaVik.ViewModels
         {
             IEXTContent iEXTContent = sender as IEXTContent;
 
-            HASChanged_2[iEXTContent.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[iEXTContent.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
 
             HasChanged = isitchanged();
         }
@@ -175,18 +175,18 @@ namespace LorvaVik.ViewModels
         /// </summary>
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i]) { return true;}
+                if (ChangedFlags[i]) { return true;}
             }
             return false;
         }
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i]) { return true; }
+                if (ErrorFlags[i]) { return true; }
             }
             return false;
         }

@@ -631,7 +631,7 @@ namespace LorvaVik.ViewModels
             App.logger.Trace($"Ping ");
             if (paramP != null)
             {
-                var dout = paramP.Getparsvalue1("BSN");
+                var dout = paramP.Getparsvalue("BSN");
                 if (!string.IsNullOrEmpty(dout))
                 {
 
@@ -958,30 +958,30 @@ namespace LorvaVik.ViewModels
 
 
 
-                bm.AdminVM.SetValue(paramP.parsmap_3, GetModel());
+                bm.AdminVM.SetValue(paramP.settingValues, GetModel());
                 // The schedule list holds the CTU values followed by the CTD values. Consumers
                 // depend on this order.
-                var sheduleU = paramP.parsShedule(paramP.Getparsvalue1("CTU"));
-                var sheduleD = paramP.parsShedule(paramP.Getparsvalue1("CTD"));
+                var sheduleU = paramP.parsShedule(paramP.Getparsvalue("CTU"));
+                var sheduleD = paramP.parsShedule(paramP.Getparsvalue("CTD"));
                 List<int> res = new List<int>();
                 res.AddRange(sheduleU);
                 res.AddRange(sheduleD);
                 bm.scheduleModel.SetValue(res);
-                bm.timsModel.SetPars(paramP.parsmap_3);
-                bm.Smsm.SetPars(paramP.parsmap_3);
-                bm.DI.SetPars1(paramP.parsvalue2);
+                bm.timsModel.SetPars(paramP.settingValues);
+                bm.Smsm.SetPars(paramP.settingValues);
+                bm.DI.SetPars1(paramP.inputValues);
                 if (AC)
-                    bm.DI2.SetPars2(paramP.parsvalue2);
-                bm.CH1.SetPars(paramP.parsmap_3);
-                bm.CH2.SetPars2(paramP.parsmap_3);
-                bm.APN.SetPars(paramP.parsmap_3);
-                bm.CSD.SetPars(paramP.parsvalue3);
+                    bm.DI2.SetPars2(paramP.inputValues);
+                bm.CH1.SetPars(paramP.settingValues);
+                bm.CH2.SetPars2(paramP.settingValues);
+                bm.APN.SetPars(paramP.settingValues);
+                bm.CSD.SetPars(paramP.csdValues);
                 // time holds the clock answer that OnReadTime_2 stored in this read.
                 bm.DT.Dtime = paramP.TimePars(time);
                 if (R1)
-                    bm.PM.SetPars(paramP.parsmap_3);
+                    bm.PM.SetPars(paramP.settingValues);
                 dialog.Title = "Уровень связи";
-                Header = "Bars02_" + paramP.Getparsvalue1("BSN");
+                Header = "Bars02_" + paramP.Getparsvalue("BSN");
 
             }
             catch (Exception ex)
@@ -1013,7 +1013,7 @@ namespace LorvaVik.ViewModels
             App.logger.Trace($"Ping2 ");
             if (paramP != null)
             {
-                var dout = paramP.Getparsvalue1("BSN");
+                var dout = paramP.Getparsvalue("BSN");
                 if (!string.IsNullOrEmpty(dout))
                 {
 

@@ -16,8 +16,8 @@ namespace LorvaVik.ViewModels
     {
 
 
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
 
 
         public IEXTContent[] Values;
@@ -27,8 +27,8 @@ namespace LorvaVik.ViewModels
         public CSD_model()
         {
             Title = Properties.Resources.TITLE10;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
 
             onCreate();
@@ -84,18 +84,18 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            nCGG.SetValue_n(false);
-            RS.SetValue_n(1);
-            Baudrate.SetValue_n(9600);
-            Parity.SetValue_n(0);
-            Bitn.SetValue_n(0);
+            nCGG.ResetTo(false);
+            RS.ResetTo(1);
+            Baudrate.ResetTo(9600);
+            Parity.ResetTo(0);
+            Bitn.ResetTo(0);
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -105,13 +105,13 @@ namespace LorvaVik.ViewModels
         private void CSD_model_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent it = (IEXTContent)sender;
-            HASError_2[it.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[it.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
         private void CSD_model_eHAS_Changed(object sender, UEventPools.UEPElementEventArgs eventArgs)
         {
             IEXTContent it = (IEXTContent)sender;
-            HASChanged_2[it.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[it.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -153,9 +153,9 @@ namespace LorvaVik.ViewModels
 
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                     return true;
             }
             return false;
@@ -163,9 +163,9 @@ namespace LorvaVik.ViewModels
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                     return true;
             }
             return false;
@@ -229,18 +229,18 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void SetPars(List<int> parsvalue)
         {
-            nCGG.SetValue_n(parsvalue[0] != 1);
-            RS.SetValue_n(parsvalue[1]);
-            Baudrate.SetValue_n(parsvalue[2]);
-            Parity.SetValue_n(parsvalue[3]);
-            Bitn.SetValue_n(parsvalue[4]);
+            nCGG.ResetTo(parsvalue[0] != 1);
+            RS.ResetTo(parsvalue[1]);
+            Baudrate.ResetTo(parsvalue[2]);
+            Parity.ResetTo(parsvalue[3]);
+            Bitn.ResetTo(parsvalue[4]);
             // The loaded values become the baseline with no pending changes or errors.
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
 
         }

@@ -16,13 +16,13 @@ namespace LorvaVik.ViewModels
     public class ChannalVM : BaseViewModel
     {
 
-        #region HASError_2 and HASChanged_2
+        #region ErrorFlags and ChangedFlags
         /// <summary>
-        /// One flag per field, indexed by each field's indexarray_2. The section counts as changed
+        /// One flag per field, indexed by each field's ArrayIndex. The section counts as changed
         /// or in error if any flag is set.
         /// </summary>
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         #endregion
         public IEXTContent[] Values;
         const int count = 6;
@@ -37,8 +37,8 @@ namespace LorvaVik.ViewModels
         {
 
             Title = Properties.Resources.TITLE3;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
 
             Values = new IEXTContent[count];
 
@@ -49,7 +49,7 @@ namespace LorvaVik.ViewModels
         private void onCreate()
         {
 
-            // The last constructor argument is the field's indexarray_2, so it must match its slot
+            // The last constructor argument is the field's ArrayIndex, so it must match its slot
             // in Values and stay below count.
             Values[0] = new IPContent("203.0.113.10", "IP адрес:", 0);
             ((IPContent)Values[0]).OnlyOneStep = true;
@@ -106,18 +106,18 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            IP1.SetValue_n("203.0.113.10");
-            IP2.SetValue_n("0.0.0.0");
-            Port.SetValue_n(2780);
-            Phone.SetValue_n("");
-            BCH.SetValue_n(false);
-            CTC.SetValue_n(200);
+            IP1.ResetTo("203.0.113.10");
+            IP2.ResetTo("0.0.0.0");
+            Port.ResetTo(2780);
+            Phone.ResetTo("");
+            BCH.ResetTo(false);
+            CTC.ResetTo(200);
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -131,13 +131,13 @@ namespace LorvaVik.ViewModels
             IEXTContent it = (IEXTContent)sender;
             // Only this field's flag is updated, then the section-wide flag is recomputed from all
             // of them.
-            HASError_2[it.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[it.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
         private void ChannalVM_eHAS_Changed(object sender, UEventPools.UEPElementEventArgs eventArgs)
         {
             IEXTContent it = (IEXTContent)sender;
-            HASChanged_2[it.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[it.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -179,9 +179,9 @@ namespace LorvaVik.ViewModels
 
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                     return true;
             }
             return false;
@@ -189,9 +189,9 @@ namespace LorvaVik.ViewModels
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                     return true;
             }
             return false;
@@ -263,7 +263,7 @@ namespace LorvaVik.ViewModels
         //===============Методы===========================//
 
 
-        internal string Getparsvalue1(Dictionary<string, string> parsmap, string v)
+        internal string Getparsvalue(Dictionary<string, string> parsmap, string v)
         {
             string fp1 = "";
             try
@@ -283,49 +283,49 @@ namespace LorvaVik.ViewModels
 
         internal void SetPars(Dictionary<string, string> __Values)
         {
-            IP1.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI0)));
-            IP2.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI1)));
-            Phone.SetValue_n(Getparsvalue1(__Values, nameof(Params.CD0)));
+            IP1.ResetTo(Getparsvalue(__Values, nameof(Params.CSI0)));
+            IP2.ResetTo(Getparsvalue(__Values, nameof(Params.CSI1)));
+            Phone.ResetTo(Getparsvalue(__Values, nameof(Params.CD0)));
             // A missing or malformed port keeps the default of 2780.
             int tPort = 2780;
             try
             {
-                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP0)), out tPort)) tPort = 2780;
+                if (!int.TryParse(Getparsvalue(__Values, nameof(Params.CSP0)), out tPort)) tPort = 2780;
             }
             catch
             { }
 
-            Port.SetValue_n(tPort);
+            Port.ResetTo(tPort);
 
             int tBCH = 0;
             try
             {
                 // Only the text "1" turns remote switch-on on. Anything else, or a failed parse,
                 // turns it off.
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.BCH0)), out tBCH);
+                int.TryParse(Getparsvalue(__Values, nameof(Params.BCH0)), out tBCH);
             }
             catch
             { }
-            BCH.SetValue_n(tBCH == 1);
+            BCH.ResetTo(tBCH == 1);
 
 
             int tCTC = 200;
             try
             {
-                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC0)), out tCTC)) tCTC = 200;
+                if (!int.TryParse(Getparsvalue(__Values, nameof(Params.CTC0)), out tCTC)) tCTC = 200;
             }
             catch
             { }
 
-            CTC.SetValue_n(tCTC);
+            CTC.ResetTo(tCTC);
             // The values just loaded count as the baseline, so change and error flags are cleared
             // afterwards. Without this, loading would mark the section as changed.
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
 
 
@@ -342,45 +342,45 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void SetPars2(System.Collections.Generic.Dictionary<string, string> __Values)
         {
-            IP1.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI2)));
-            IP2.SetValue_n(Getparsvalue1(__Values, nameof(Params.CSI3)));
-            Phone.SetValue_n(Getparsvalue1(__Values, nameof(Params.CD1)));
+            IP1.ResetTo(Getparsvalue(__Values, nameof(Params.CSI2)));
+            IP2.ResetTo(Getparsvalue(__Values, nameof(Params.CSI3)));
+            Phone.ResetTo(Getparsvalue(__Values, nameof(Params.CD1)));
             int tPort = 2780;
             try
             {
-                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CSP1)), out tPort)) tPort = 2780;
+                if (!int.TryParse(Getparsvalue(__Values, nameof(Params.CSP1)), out tPort)) tPort = 2780;
             }
             catch
             { }
 
-            Port.SetValue_n(tPort);
+            Port.ResetTo(tPort);
 
             int tBCH = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, nameof(Params.BCH1)), out tBCH);
+                int.TryParse(Getparsvalue(__Values, nameof(Params.BCH1)), out tBCH);
             }
             catch
             { }
-            BCH.SetValue_n(tBCH == 1);
+            BCH.ResetTo(tBCH == 1);
 
 
             int tCTC = 200;
             try
             {
-                if (!int.TryParse(Getparsvalue1(__Values, nameof(Params.CTC1)), out tCTC)) tCTC = 200;
+                if (!int.TryParse(Getparsvalue(__Values, nameof(Params.CTC1)), out tCTC)) tCTC = 200;
             }
             catch
             { }
 
-            CTC.SetValue_n(tCTC);
+            CTC.ResetTo(tCTC);
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
     }

@@ -14,11 +14,11 @@ namespace LorvaVik.ViewModels
     {
         #region ipropmodel 
 
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         public IEXTContent[] Values;
         /// <summary>
-        /// Values, HASError_2 and HASChanged_2 share this length; each field's indexarray_2 must be
+        /// Values, ErrorFlags and ChangedFlags share this length; each field's ArrayIndex must be
         /// below it.
         /// </summary>
         const int count = 4;
@@ -35,8 +35,8 @@ namespace LorvaVik.ViewModels
         public DIVMModel()
         {
             Title = Properties.Resources.TITLE8;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
 
             onCreate();
@@ -79,32 +79,32 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            CI.SetValue_n(0);
-            smst.SetValue_n("");
-            openclose.SetValue_n(false);
+            CI.ResetTo(0);
+            smst.ResetTo("");
+            openclose.ResetTo(false);
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();                
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
         /// <summary>
-        /// The sender's indexarray_2 picks the flag slot; any single field in error puts the whole
+        /// The sender's ArrayIndex picks the flag slot; any single field in error puts the whole
         /// section in error.
         /// </summary>
         private void DIVMModel_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASError_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void DIVMModel_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASChanged_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -157,9 +157,9 @@ namespace LorvaVik.ViewModels
 
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
                     return true;
                 }
@@ -170,9 +170,9 @@ namespace LorvaVik.ViewModels
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
                     return true;
                 }
@@ -218,30 +218,30 @@ namespace LorvaVik.ViewModels
         /// number becomes 0, and only exactly 1 counts as true. Fewer than three items throws at
         /// [2], which is outside any try.
         /// </summary>
-        internal void SetPars(List<string> parsvalue2)
+        internal void SetPars(List<string> inputValues)
         {
             int parselem1 = 0;
             try
             {
-                int.TryParse(parsvalue2[0], out parselem1);
+                int.TryParse(inputValues[0], out parselem1);
             }
             catch
             {
             }
-            CI.SetValue_n(parselem1);
+            CI.ResetTo(parselem1);
             //openclose
             int parselem2 = 0;
             try
             {
-                int.TryParse(parsvalue2[1], out parselem2);
+                int.TryParse(inputValues[1], out parselem2);
             }
             catch
             {
             }
-            openclose.SetValue_n(parselem2 == 1 ? true : false);
+            openclose.ResetTo(parselem2 == 1 ? true : false);
 
             
-            smst.SetValue_n(parsvalue2[2]);
+            smst.ResetTo(inputValues[2]);
 
             // Runs after all values are set, so values loaded from the device start unchanged and
             // cannot be undone back through history.
@@ -249,8 +249,8 @@ namespace LorvaVik.ViewModels
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -259,37 +259,37 @@ namespace LorvaVik.ViewModels
         /// Same fields read from items [3], [4] and [5], the second block of a reply holding two. A
         /// list shorter than six throws at [5].
         /// </summary>
-        internal void SetPars2(List<string> parsvalue2)
+        internal void SetPars2(List<string> inputValues)
         {
             int parselem1 = 0;
             try
             {
-                int.TryParse(parsvalue2[3], out parselem1);
+                int.TryParse(inputValues[3], out parselem1);
             }
             catch
             {
             }
-            CI.SetValue_n(parselem1);
+            CI.ResetTo(parselem1);
             //openclose
             int parselem2 = 0;
             try
             {
-                int.TryParse(parsvalue2[4], out parselem2);
+                int.TryParse(inputValues[4], out parselem2);
             }
             catch
             {
             }
-            openclose.SetValue_n(parselem2 == 1 ? true : false);
+            openclose.ResetTo(parselem2 == 1 ? true : false);
 
             
-            smst.SetValue_n(parsvalue2[5]);
+            smst.ResetTo(inputValues[5]);
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -298,36 +298,36 @@ namespace LorvaVik.ViewModels
         /// <summary>
         /// Reads the same layout as SetPars.
         /// </summary>
-        internal void SetPars1(List<string> parsvalue2)
+        internal void SetPars1(List<string> inputValues)
         {
             int parselem1 = 0;
             try
             {
-                int.TryParse(parsvalue2[0], out parselem1);
+                int.TryParse(inputValues[0], out parselem1);
             }
             catch
             {
             }
-            CI.SetValue_n(parselem1);
+            CI.ResetTo(parselem1);
 
             int parselem2 = 0;
             try
             {
-                int.TryParse(parsvalue2[1], out parselem2);
+                int.TryParse(inputValues[1], out parselem2);
             }
             catch
             {
             }
-            openclose.SetValue_n(parselem2 == 1 ? true : false);
+            openclose.ResetTo(parselem2 == 1 ? true : false);
 
-            smst.SetValue_n(parsvalue2[2]);
+            smst.ResetTo(inputValues[2]);
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 

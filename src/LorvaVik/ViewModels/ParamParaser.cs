@@ -35,9 +35,9 @@ namespace LorvaVik.ViewModels
 
         public readonly Dictionary<int, string> parsmap = Enum.GetValues(typeof(Params)).Cast<Params>().ToDictionary(p => (int)p, p => p.ToString());
 
-        public Dictionary<string, string> parsmap_3 = new Dictionary<string, string>();
-        public List<string> parsvalue2 = new List<string>();
-        public List<int> parsvalue3 = new List<int>();
+        public Dictionary<string, string> settingValues = new Dictionary<string, string>();
+        public List<string> inputValues = new List<string>();
+        public List<int> csdValues = new List<int>();
 
         /// <summary>
         /// The payload of a #Y;block;payload$ reply.
@@ -70,19 +70,19 @@ namespace LorvaVik.ViewModels
         /// </summary>
         public void pars(int mode)
         {
-            parsmap_3 = Lines(Payload(MainSettings));
+            settingValues = Lines(Payload(MainSettings));
 
             var inputs = Lines(Payload(CA1Settings));
-            parsvalue2 = new List<string>();
-            parsvalue2.AddRange(inputs["CI0"].Split('\t'));
+            inputValues = new List<string>();
+            inputValues.AddRange(inputs["CI0"].Split('\t'));
             if (mode == 1)
-                parsvalue2.AddRange(inputs["CI1"].Split('\t'));
+                inputValues.AddRange(inputs["CI1"].Split('\t'));
 
             int code = int.Parse(Payload(SPDSettings).Trim());
             int parity = (code >> 4) & 3;
             int cgg;
-            int.TryParse(Getparsvalue1(nameof(Params.CGG)), out cgg);
-            parsvalue3 = new List<int>
+            int.TryParse(Getparsvalue(nameof(Params.CGG)), out cgg);
+            csdValues = new List<int>
             {
                 cgg,
                 int.Parse(Payload(RsumSettings).Trim()),
@@ -92,10 +92,10 @@ namespace LorvaVik.ViewModels
             };
         }
 
-        public string Getparsvalue1(string key)
+        public string Getparsvalue(string key)
         {
             string value;
-            return parsmap_3.TryGetValue(key, out value) ? value : null;
+            return settingValues.TryGetValue(key, out value) ? value : null;
         }
 
         /// <summary>

@@ -15,8 +15,8 @@ namespace LorvaVik.ViewModels
     public class ScheduleModel : BaseViewModel
     {
         public Termostat.ContentClasess.IntContent[] Values;
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         private const int count = 4;
         protected bool _HasChanged;
         protected bool _HasError;
@@ -24,8 +24,8 @@ namespace LorvaVik.ViewModels
         public ScheduleModel()
         {
             Title = Properties.Resources.TITLE6;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new Termostat.ContentClasess.IntContent[count];
             onCreate();
         }
@@ -37,7 +37,7 @@ namespace LorvaVik.ViewModels
         {
             for (int i = 0; i < count; i++)
             {
-                Values[i].SetValue_n(_Values[i]);
+                Values[i].ResetTo(_Values[i]);
             }
             // A second loop runs after all values are set, so the change and error state from
             // those sets is dropped.
@@ -45,8 +45,8 @@ namespace LorvaVik.ViewModels
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -54,7 +54,7 @@ namespace LorvaVik.ViewModels
         private void onCreate()
         {
             // The last constructor argument must equal the array slot. The event handlers use it
-            // (indexarray_2) as the index into the flag arrays.
+            // (ArrayIndex) as the index into the flag arrays.
             Values[0] = new Termostat.ContentClasess.IntContent(0, "", 0, 23, 0);
             Values[0].OnlyOneStep = true;
             Values[1] = new Termostat.ContentClasess.IntContent(0, "", 0, 59, 1);
@@ -74,16 +74,16 @@ namespace LorvaVik.ViewModels
         {
             // Goes through the property wrappers, which read Values[0..3], so the result is the
             // same as setting the array elements.
-            BeginHH.SetValue_n(0);
-            BeginMM.SetValue_n(0);
-            EndnHH.SetValue_n(0);
-            EndMM.SetValue_n(0);
+            BeginHH.ResetTo(0);
+            BeginMM.ResetTo(0);
+            EndnHH.ResetTo(0);
+            EndMM.ResetTo(0);
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -91,14 +91,14 @@ namespace LorvaVik.ViewModels
         {
             Termostat.ContentClasess.IEXTContent data = (Termostat.ContentClasess.IEXTContent)sender;
             // Records this field's error flag, then recomputes the section flag from all of them.
-            HASError_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[data.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void ScheduleModel_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             Termostat.ContentClasess.IEXTContent data = (Termostat.ContentClasess.IEXTContent)sender;
-            HASChanged_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[data.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
         public bool HasChanged
@@ -141,9 +141,9 @@ namespace LorvaVik.ViewModels
         }
         protected Boolean isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
 
                     return true;
@@ -153,9 +153,9 @@ namespace LorvaVik.ViewModels
         }
         protected Boolean hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
 
                     return true;

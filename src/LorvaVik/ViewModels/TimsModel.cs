@@ -16,8 +16,8 @@ namespace LorvaVik.ViewModels
 
         public IEXTContent[] Values;
         const int count = 2;
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
 
         #region proptoserv
         protected bool _HasChanged;
@@ -26,12 +26,12 @@ namespace LorvaVik.ViewModels
 
         #region parsing
 
-        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        internal string Getparsvalue(Dictionary<string, string> settingValues, string v)
         {
             string v_ = "";
             try
             {
-                if (!parsmap_3.TryGetValue(v, out v_))
+                if (!settingValues.TryGetValue(v, out v_))
                 {
                     App.logger.Warn("Параметр " + v + " не найден");
                 }
@@ -50,18 +50,18 @@ namespace LorvaVik.ViewModels
             int CTTv = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "CTT"), out CTTv);
+                int.TryParse(Getparsvalue(__Values, "CTT"), out CTTv);
             }
             catch { }
-            CTT.SetValue_n(CTTv);
+            CTT.ResetTo(CTTv);
 
             int CTWv = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "CTW"), out CTWv);
+                int.TryParse(Getparsvalue(__Values, "CTW"), out CTWv);
             }
             catch { }
-            CTW.SetValue_n(CTWv);
+            CTW.ResetTo(CTWv);
            
 
 
@@ -70,8 +70,8 @@ namespace LorvaVik.ViewModels
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -82,8 +82,8 @@ namespace LorvaVik.ViewModels
         public TimsModel()
         {
             Title = Properties.Resources.TITLE5;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
 
             onCreate();
@@ -94,14 +94,14 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            CTT.SetValue_n(60);
-            CTW.SetValue_n(1);
+            CTT.ResetTo(60);
+            CTW.ResetTo(1);
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -126,14 +126,14 @@ namespace LorvaVik.ViewModels
         private void TimsModel_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASError_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void TimsModel_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASChanged_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -173,9 +173,9 @@ namespace LorvaVik.ViewModels
         #region func
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
                     return true;
                 }
@@ -185,9 +185,9 @@ namespace LorvaVik.ViewModels
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
                     return true;
                 }

@@ -11,12 +11,12 @@ namespace LorvaVik.ViewModels
 {
     /// <summary>
     /// Identity section with seven fields. The handlers index the flag arrays by each field's
-    /// indexarray_2, so the slot number and the constructor's last argument must match.
+    /// ArrayIndex, so the slot number and the constructor's last argument must match.
     /// </summary>
     public class adminVM: BaseViewModel
     {
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         private const int count = 7;
         public Termostat.ContentClasess.IEXTContent[] Values;
         protected bool _HasChanged;
@@ -26,8 +26,8 @@ namespace LorvaVik.ViewModels
         public adminVM()
         {
             Title = Properties.Resources.TITLE1;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
             create();
         }
@@ -36,12 +36,12 @@ namespace LorvaVik.ViewModels
         /// A missing key logs a warning and returns an empty string. The value is trimmed, and null
         /// becomes an empty string.
         /// </summary>
-        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        internal string Getparsvalue(Dictionary<string, string> settingValues, string v)
         {
             string _result = "";
             try
             {
-                if (!parsmap_3.TryGetValue(v, out _result))
+                if (!settingValues.TryGetValue(v, out _result))
                 {
                     App.logger.Warn($"Параметр {v} не найден");
                 }
@@ -56,29 +56,29 @@ namespace LorvaVik.ViewModels
         /// </summary>
         public void SetValue(Dictionary<string, string> __Values, string bmod)
         {
-            ID.SetValue_n(Getparsvalue1(__Values,"CBN"));
+            ID.ResetTo(Getparsvalue(__Values,"CBN"));
             Int32 __val = 0;
             try
             {
                 // If BSN is missing or not a number, the serial becomes 0. That is below
                 // IntContent's minimum of 1.
-                Int32.TryParse(Getparsvalue1(__Values, "BSN"), out __val);
+                Int32.TryParse(Getparsvalue(__Values, "BSN"), out __val);
             }
             catch { }
-            SN.SetValue_n(__val);
-            Softver.SetValue_n(Getparsvalue1(__Values, "CSV"));
-            Hard.SetValue_n(Getparsvalue1(__Values, "CHV"));
-            CCRC.SetValue_n(Getparsvalue1(__Values, "CCRC"));
-            BSI.SetValue_n(Getparsvalue1(__Values, "BSI"));
-            Bmod.SetValue_n(bmod);
-            // Runs after all SetValue_n calls, so any change or error events they raised are wiped
+            SN.ResetTo(__val);
+            Softver.ResetTo(Getparsvalue(__Values, "CSV"));
+            Hard.ResetTo(Getparsvalue(__Values, "CHV"));
+            CCRC.ResetTo(Getparsvalue(__Values, "CCRC"));
+            BSI.ResetTo(Getparsvalue(__Values, "BSI"));
+            Bmod.ResetTo(bmod);
+            // Runs after all ResetTo calls, so any change or error events they raised are wiped
             // out.
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -87,18 +87,18 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            ID.SetValue_n("Тест БАРС");
-            SN.SetValue_n(1);
-            Softver.SetValue_n("");
-            Hard.SetValue_n("");
-            CCRC.SetValue_n("");
-            BSI.SetValue_n("");
+            ID.ResetTo("Тест БАРС");
+            SN.ResetTo(1);
+            Softver.ResetTo("");
+            Hard.ResetTo("");
+            CCRC.ResetTo("");
+            BSI.ResetTo("");
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -146,14 +146,14 @@ namespace LorvaVik.ViewModels
         {
             IEXTContent data = (IEXTContent)sender;
             // A sender that does not implement IEXTContent throws InvalidCastException here.
-            HASError_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[data.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void AdminVM_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent data = (IEXTContent)sender;
-            HASChanged_2[data.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[data.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -197,9 +197,9 @@ namespace LorvaVik.ViewModels
 
         protected Boolean isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
 
                     return true;
@@ -210,9 +210,9 @@ namespace LorvaVik.ViewModels
 
         protected Boolean hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
 
                     return true;

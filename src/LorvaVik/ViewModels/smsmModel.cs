@@ -15,8 +15,8 @@ namespace LorvaVik.ViewModels
     {
         public IEXTContent[] Values;
         const int count = 3;
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         protected bool _HasChanged;
         protected bool _HasError;
 
@@ -24,8 +24,8 @@ namespace LorvaVik.ViewModels
         {
 
             Title = Properties.Resources.TITLE7;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
 
             onCreate();
@@ -60,29 +60,29 @@ namespace LorvaVik.ViewModels
         /// </summary>
         internal void Clear()
         {
-            CBR.SetValue_n(false);
-            CTM.SetValue_n(0);
-            BTO.SetValue_n(0);
+            CBR.ResetTo(false);
+            CTM.ResetTo(0);
+            BTO.ResetTo(0);
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
         private void SmsmModel_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASError_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void SmsmModel_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASChanged_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -123,9 +123,9 @@ namespace LorvaVik.ViewModels
         #region func
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
                     return true;
                 }
@@ -135,9 +135,9 @@ namespace LorvaVik.ViewModels
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
                     return true;
                 }
@@ -185,12 +185,12 @@ namespace LorvaVik.ViewModels
         /// A missing key logs a warning and returns an empty string, which later parses to 0. A
         /// null map is caught the same way. A null value stored under the key throws at Trim.
         /// </summary>
-        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        internal string Getparsvalue(Dictionary<string, string> settingValues, string v)
         {
             string v_ = "";
             try
             {
-                if (!parsmap_3.TryGetValue(v, out v_))
+                if (!settingValues.TryGetValue(v, out v_))
                 {
                     App.logger.Warn("Параметр " + v + " не найден");
                 }
@@ -208,42 +208,42 @@ namespace LorvaVik.ViewModels
             int boolCBR = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "CBR"), out boolCBR);
+                int.TryParse(Getparsvalue(__Values, "CBR"), out boolCBR);
             }catch { }
             // Only "1" turns SMS control on; any other value, including a missing one, turns it
             // off.
             if (boolCBR == 1)
             {
-                CBR.SetValue_n(true);
+                CBR.ResetTo(true);
             }
             else
             {
-                CBR.SetValue_n(false);
+                CBR.ResetTo(false);
             }
 
             int CTMv = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "CTM"), out CTMv);
+                int.TryParse(Getparsvalue(__Values, "CTM"), out CTMv);
             }
             catch { }
-            CTM.SetValue_n(CTMv);
+            CTM.ResetTo(CTMv);
 
             int BTOv = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "BTO"), out BTOv);
+                int.TryParse(Getparsvalue(__Values, "BTO"), out BTOv);
             }
             catch { }
-            BTO.SetValue_n(BTOv);
+            BTO.ResetTo(BTOv);
 
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 

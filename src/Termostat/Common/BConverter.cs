@@ -20,11 +20,11 @@ namespace Termostat.Common
         /// passed to getcurentDtime.
         /// </summary>
         public const ushort settingsFirstPartWorkMode = 0;
-        public const ushort settingsFirstPartСurenttimeMin = 12;
-        public const ushort settingsFirstPartСurenttimeHours = 16;
-        public const ushort settingsFirstPartСurenttimeDays = 20;
-        public const ushort settingsFirstPartСurenttimeMonths = 24;
-        public const ushort settingsFirstPartСurenttimeYears = 28;
+        public const ushort settingsFirstPartCurenttimeMin = 12;
+        public const ushort settingsFirstPartCurenttimeHours = 16;
+        public const ushort settingsFirstPartCurenttimeDays = 20;
+        public const ushort settingsFirstPartCurenttimeMonths = 24;
+        public const ushort settingsFirstPartCurenttimeYears = 28;
 
 
         public const float _convertPpartam = 0.0980665F;   
@@ -66,7 +66,7 @@ namespace Termostat.Common
         /// Pads the binary form to 8, 12, 14 or 32 digits, taking the smallest that fits. Example:
         /// 5 gives "00000101".
         /// </summary>
-        public static string ConvertToFuzzyFrogBinary(uint input)
+        public static string ConvertToPaddedBinary(uint input)
         {
             int srcLength = 8;
             // For a uint both strings have the same length, so treeLength is 0 and the leading "1"
@@ -117,7 +117,7 @@ namespace Termostat.Common
         /// Like the overload above, but the shortest width is len; longer values still widen to 12,
         /// 14 or 32 digits.
         /// </summary>
-        public static string ConvertToFuzzyFrogBinary(uint input, uint len)
+        public static string ConvertToPaddedBinary(uint input, uint len)
         {
             int srcLength = (int)len;
             int treeLength = (input).ToString("d8").Length - (Math.Abs(input)).ToString("d8").Length;
@@ -273,11 +273,11 @@ namespace Termostat.Common
             DateTime errordate = new DateTime(3000, 1, 1, 1, 00, 00);
             try
             {
-                return new DateTime(((int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartСurenttimeYears)) + 1900,
-                (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartСurenttimeMonths) + 1,
-                                     (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartСurenttimeDays),
-                                                             (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartСurenttimeHours),
-                                                                                      (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartСurenttimeMin),
+                return new DateTime(((int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeYears)) + 1900,
+                (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMonths) + 1,
+                                     (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeDays),
+                                                             (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeHours),
+                                                                                      (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMin),
                                                                                                               (int)BitConverter.ToUInt16(_bytearray, offset + 8));
             }
             catch (Exception e)
@@ -291,7 +291,7 @@ namespace Termostat.Common
         /// <summary>
         /// Six 32-bit fields, stored seconds first and year last, at steps of 4 bytes.
         /// </summary>
-        public static DateTime getcurentDtime1(byte[] _bytearray, int offset)
+        public static DateTime getcurentDtime32(byte[] _bytearray, int offset)
         {
             DateTime errordate = new DateTime(3000, 1, 1, 1, 00, 00);
             try
@@ -451,7 +451,7 @@ namespace Termostat.Common
         /// CopyTo writes the stack from top to bottom; reversing makes the new stack keep the same
         /// top.
         /// </summary>
-        public static Stack<T> Clone4<T>(this Stack<T> original)
+        public static Stack<T> Clone<T>(this Stack<T> original)
         {
             T[] array = new T[original.Count];
             original.CopyTo(array, 0);

@@ -23,7 +23,7 @@ namespace Termostat.ContentClasess
         public delegate void ContentErrorHandler(object sender, UEPElementEventArgs eventArgs);
         public event ContentErrorHandler eHAS_Error;
 
-        public int indexarray_2
+        public int ArrayIndex
         {
             get
             {
@@ -54,7 +54,7 @@ namespace Termostat.ContentClasess
 
         /// <summary>
         /// Top is the value PrevValue reports; depth above one means an undo step is available
-        /// (Count1).
+        /// (CanUndo).
         /// </summary>
         public Stack<T> UndoValue;
         /// <summary>
@@ -74,7 +74,7 @@ namespace Termostat.ContentClasess
             UndoValue = new Stack<T>();
             RedoValue = new Stack<T>();
             // Both commands always report they can execute, so Undo and Redo guard themselves with
-            // Count1 and Count2.
+            // CanUndo and CanRedo.
             CMD_Redo = new CommandSample.DelegateCommand(OnCMD_Redo, CanExecute);
             CMD_Undo = new CommandSample.DelegateCommand(OnCMD_Undo, CanExecute);
         }
@@ -103,11 +103,8 @@ namespace Termostat.ContentClasess
             FunctionOnchengedmsg = Onchengedmsg;
             FunctionStrGetPreVal = StrGetPreVal;
             FunctionStrGetVal = StrGetVal;
-            UndoValue = new Stack<T>();
-            RedoValue = new Stack<T>();
-            // The empty stacks created just above are replaced by these clones.
-            UndoValue = BConverter.Clone4<T>(Copy.UndoValue);
-            RedoValue = BConverter.Clone4<T>(Copy.RedoValue);
+            UndoValue = Copy.UndoValue.Clone();
+            RedoValue = Copy.RedoValue.Clone();
             _Value = Copy.Value;
             BasicValue = Copy.BasicValue;
             BasicPValue = Copy.BasicPValue;
@@ -194,7 +191,7 @@ namespace Termostat.ContentClasess
                 // PrevValue pushes onto the now empty UndoValue, so the undo stack ends up with a
                 // single item.
                 PrevValue = tmp1;
-                if (!Count2)
+                if (!CanRedo)
                 {
                     nextValue = tmp2;
                 }
@@ -288,12 +285,12 @@ namespace Termostat.ContentClasess
             set { _BasicPValue = value;  }
         }
 
-        public object Value_2
+        public object BoxedValue
         {
             get { return Value; }
             set { Value = (T)value; }
         }
-        public object PrevValue_2
+        public object BoxedPrevValue
         {
             get { return PrevValue; }
             set { PrevValue = (T)value; }
@@ -323,9 +320,7 @@ namespace Termostat.ContentClasess
             get { return _StrValue; }
             set
             {
-
-                string Val = value;
-                _StrValue = StrSetVal(Val);
+                _StrValue = StrSetVal(value);
                 if (isValid())
                 {
                     Value = Converter();
@@ -334,7 +329,7 @@ namespace Termostat.ContentClasess
                 else
                 {
                     // Bad input leaves Value untouched. When the undo stack holds at most one
-                    // item, its top is duplicated so that Count1 becomes true. This throws if the
+                    // item, its top is duplicated so that CanUndo becomes true. This throws if the
                     // undo stack is empty.
                     if (!OnlyOneStep && UndoValue.Count() <= 1)
                     {
@@ -342,8 +337,8 @@ namespace Termostat.ContentClasess
                         UndoValue.Push(lastvalue);
                         OnPropertyChanged(() => UndoValue);
                         OnPropertyChanged(() => PrevValue);
-                        OnPropertyChanged(() => Count2);
-                        OnPropertyChanged(() => Count1);
+                        OnPropertyChanged(() => CanRedo);
+                        OnPropertyChanged(() => CanUndo);
                     }
                 }
                 OnPropertyChanged(() => StrValue);
@@ -365,7 +360,7 @@ namespace Termostat.ContentClasess
                 // null.
                 if (getVal.Equals(value)) return;
                 SetPrevValue(GetValue());
-                if (!Count2)
+                if (!CanRedo)
                 {
                     nextValue = value;
                 }
@@ -389,11 +384,11 @@ namespace Termostat.ContentClasess
 
         protected T _PrevValue;
 
-        public bool Count1
+        public bool CanUndo
         {
             get { return UndoValue.Count > 1; }
         }
-        public bool Count2
+        public bool CanRedo
         {
             get { return RedoValue.Count > 1; }
 
@@ -406,13 +401,13 @@ namespace Termostat.ContentClasess
         /// Clears the redo stack, so any redo history is lost once a new value is set.
         /// </summary>
         public virtual void SetValue(T value)
-        { _Value = value; RedoValue.Clear(); RedoValue.Push(value); OnPropertyChanged(() => Count2); }
+        { _Value = value; RedoValue.Clear(); RedoValue.Push(value); OnPropertyChanged(() => CanRedo); }
 
         /// <summary>
         /// Resets everything to a single value with no history. The changed and error flags are set
         /// through their fields, so eHAS_Changed and eHAS_Error are not raised.
         /// </summary>
-        public void SetValue_n(T value)
+        public void ResetTo(T value)
         {
             _Value = value;
             _PrevValue = value;
@@ -424,9 +419,9 @@ namespace Termostat.ContentClasess
             _HasError = false;
             OnPropertyChanged(() => HasChanged);
             OnPropertyChanged(() => HasError);
-            OnPropertyChanged(() => Count2);
-            OnPropertyChanged(() => Count2);
-            OnPropertyChanged(() => Count1);
+            OnPropertyChanged(() => CanRedo);
+            OnPropertyChanged(() => CanRedo);
+            OnPropertyChanged(() => CanUndo);
             OnPropertyChanged(() => Value);
             OnPropertyChanged(() => PrevValue);
             _StrValue = StrGetVal();
@@ -436,8 +431,8 @@ namespace Termostat.ContentClasess
         public virtual void Upload()
         {
             OnPropertyChanged(() => Name);
-            OnPropertyChanged(() => Count2);
-            OnPropertyChanged(() => Count1);
+            OnPropertyChanged(() => CanRedo);
+            OnPropertyChanged(() => CanUndo);
             OnPropertyChanged(() => Value);
             OnPropertyChanged(() => HasChanged);
             OnPropertyChanged(() => HasError);
@@ -463,14 +458,14 @@ namespace Termostat.ContentClasess
             }
             else
                 UndoValue.Push(value);
-            OnPropertyChanged(() => Count1);
+            OnPropertyChanged(() => CanUndo);
 
         }
         /// <summary>
         /// In OnlyOneStep mode this replaces the single stored previous value instead of keeping
         /// the first one, then recomputes HasChanged against the current value.
         /// </summary>
-        public void SetPrevValue1(T value)
+        public void ReplacePrevValue(T value)
         {
             _PrevValue = value;
             if (OnlyOneStep)
@@ -496,8 +491,8 @@ namespace Termostat.ContentClasess
             OnPropertyChanged(() => msgonCH);
             OnPropertyChanged(() => HasChanged);
             OnPropertyChanged(() => PrevValue);
-            OnPropertyChanged(() => Count2);
-            OnPropertyChanged(() => Count1);
+            OnPropertyChanged(() => CanRedo);
+            OnPropertyChanged(() => CanUndo);
 
         }
         public T PrevValue
@@ -520,12 +515,12 @@ namespace Termostat.ContentClasess
         public ICommand CMD_Undo { get; set; }
         /// <summary>
         /// Pops the newest previous value and, unless OnlyOneStep is set, pushes it onto the redo
-        /// stack when it differs from the current value. The check on Count1 leaves at least one
+        /// stack when it differs from the current value. The check on CanUndo leaves at least one
         /// item in UndoValue.
         /// </summary>
         public void Undo()
         {
-            if (Count1)
+            if (CanUndo)
             {
 
                 T getval = UndoValue.Pop();
@@ -546,8 +541,8 @@ namespace Termostat.ContentClasess
                     HasChanged = false;
                 _StrValue = StrGetVal();
                 OnPropertyChanged(() => StrValue);
-                OnPropertyChanged(() => Count1);
-                OnPropertyChanged(() => Count2);
+                OnPropertyChanged(() => CanUndo);
+                OnPropertyChanged(() => CanRedo);
                 OnPropertyChanged(() => Value);
                 OnPropertyChanged(() => PrevValue);
 
@@ -559,7 +554,7 @@ namespace Termostat.ContentClasess
         /// </summary>
         public void Redo()
         {
-            if (Count2)
+            if (CanRedo)
             {
                 T getroll = RedoValue.Pop();
                 if (RedoValue.Count > 1)
@@ -581,8 +576,8 @@ namespace Termostat.ContentClasess
                     HasChanged = false;
                 _StrValue = StrGetVal();
                 OnPropertyChanged(() => StrValue);
-                OnPropertyChanged(() => Count1);
-                OnPropertyChanged(() => Count2);
+                OnPropertyChanged(() => CanUndo);
+                OnPropertyChanged(() => CanRedo);
                 OnPropertyChanged(() => Value);
                 OnPropertyChanged(() => PrevValue);
 
@@ -620,7 +615,7 @@ namespace Termostat.ContentClasess
         }
         void push(T value)
         {
-            if (!Count2)
+            if (!CanRedo)
             {
                 nextValue = value;
             }

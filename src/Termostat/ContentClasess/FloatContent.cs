@@ -107,7 +107,7 @@ namespace Termostat.ContentClasess
                 _Value = value;
             RedoValue.Clear();
             RedoValue.Push(_Value);
-            OnPropertyChanged(() => Count2);
+            OnPropertyChanged(() => CanRedo);
             OnPropertyChanged(() => Value);
         }
 

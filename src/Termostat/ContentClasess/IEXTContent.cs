@@ -1,12 +1,12 @@
 namespace Termostat.ContentClasess
 {
     /// <summary>
-    /// Editable value with undo and redo history. Value_2 is the current value and PrevValue_2 is
-    /// the one it is compared against.
+    /// Editable value with undo and redo history. BoxedValue is the current value and
+    /// BoxedPrevValue is the one it is compared against.
     /// </summary>
     public interface IEXTContent
     {
-        int indexarray_2 { get; set; }
+        int ArrayIndex { get; set; }
         bool HasError { get; set; }
         bool HasChanged { get; set; }
          string Name { get; set; }
@@ -15,10 +15,10 @@ namespace Termostat.ContentClasess
          void Redo();
          void Clear();
          void TruncateHistory();
-         bool Count1 { get; }
-         bool Count2 { get; }
-         object Value_2 { get; set; }
-        object PrevValue_2 { get; set; }
+         bool CanUndo { get; }
+         bool CanRedo { get; }
+         object BoxedValue { get; set; }
+        object BoxedPrevValue { get; set; }
         /// <summary>
         /// Marks the current value as unchanged.
         /// </summary>

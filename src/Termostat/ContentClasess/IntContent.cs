@@ -186,8 +186,8 @@ namespace Termostat.ContentClasess
             // single entry.
             RedoValue.Clear();
             RedoValue.Push(_Value);
-            // Count2 is raised along with Value so that anything bound to it refreshes too.
-            OnPropertyChanged(() => Count2);
+            // CanRedo is raised along with Value so that anything bound to it refreshes too.
+            OnPropertyChanged(() => CanRedo);
             OnPropertyChanged(() => Value);
         }
 

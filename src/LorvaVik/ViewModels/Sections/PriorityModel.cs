@@ -13,8 +13,8 @@ namespace LorvaVik.ViewModels.Sections
     {
         #region ipropmodel
 
-        public bool[] HASError_2;
-        public bool[] HASChanged_2;
+        public bool[] ErrorFlags;
+        public bool[] ChangedFlags;
         public IEXTContent[] Values;
         const int count = 1;
         protected bool _HasChanged;
@@ -23,8 +23,8 @@ namespace LorvaVik.ViewModels.Sections
         public PriorityModel()
         {
             Title = Properties.Resources.TITLE9;
-            HASError_2 = new bool[count];
-            HASChanged_2 = new bool[count];
+            ErrorFlags = new bool[count];
+            ChangedFlags = new bool[count];
             Values = new IEXTContent[count];
 
             onCreate();
@@ -43,29 +43,29 @@ namespace LorvaVik.ViewModels.Sections
             int boolCBR = 0;
             try
             {
-                int.TryParse(Getparsvalue1(__Values, "BPP"), out boolCBR);
+                int.TryParse(Getparsvalue(__Values, "BPP"), out boolCBR);
             }
             catch { }
             // Only "1" gives true, which shows the "Модем" label; any other value, including a
             // missing one, gives false, which shows "БАРС".
-            BPP.SetValue_n(boolCBR == 1 ? true : false);
+            BPP.ResetTo(boolCBR == 1 ? true : false);
 
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
-        internal string Getparsvalue1(Dictionary<string, string> parsmap_3, string v)
+        internal string Getparsvalue(Dictionary<string, string> settingValues, string v)
         {
             string v_ = "";
             try
             {
-                if (!parsmap_3.TryGetValue(v, out v_))
+                if (!settingValues.TryGetValue(v, out v_))
                 {
                     App.logger.Warn("Параметр " + v + " не найден");
                 }
@@ -97,14 +97,14 @@ namespace LorvaVik.ViewModels.Sections
 
         internal void Clear()
         {
-            BPP.SetValue_n(false);
+            BPP.ResetTo(false);
 
             for (int i = 0; i < count; i++)
             {
                 Values[i].Unchanged();
                 Values[i].TruncateHistory();
-                HASChanged_2[i] = false;
-                HASError_2[i] = false;
+                ChangedFlags[i] = false;
+                ErrorFlags[i] = false;
             }
         }
 
@@ -114,14 +114,14 @@ namespace LorvaVik.ViewModels.Sections
         private void PriorityModel_eHAS_Error(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASError_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ErrorFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasError = hasitError();
         }
 
         private void PriorityModel_eHAS_Changed(object sender, UEPElementEventArgs eventArgs)
         {
             IEXTContent p_ = (IEXTContent)sender;
-            HASChanged_2[p_.indexarray_2] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
+            ChangedFlags[p_.ArrayIndex] = UEPElementEventArgs.GetBoolValueFromEventArg(eventArgs);
             HasChanged = isitchanged();
         }
 
@@ -189,9 +189,9 @@ namespace LorvaVik.ViewModels.Sections
 
         protected bool isitchanged()
         {
-            for (int i = 0; i < HASChanged_2.Length; i++)
+            for (int i = 0; i < ChangedFlags.Length; i++)
             {
-                if (HASChanged_2[i])
+                if (ChangedFlags[i])
                 {
                     return true;
                 }
@@ -201,9 +201,9 @@ namespace LorvaVik.ViewModels.Sections
 
         protected bool hasitError()
         {
-            for (int i = 0; i < HASError_2.Length; i++)
+            for (int i = 0; i < ErrorFlags.Length; i++)
             {
-                if (HASError_2[i])
+                if (ErrorFlags[i])
                 {
                     return true;
                 }
