@@ -18,7 +18,7 @@ namespace App2.Effects
         /// </summary>
         public static readonly BindableProperty CommandProperty =
            BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), 
-               (object)null);
+               null);
 
         public static ICommand GetCommand(BindableObject view)
         {
@@ -35,7 +35,7 @@ namespace App2.Effects
         /// </summary>
         public static readonly BindableProperty CommandParameterProperty =
             BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect),
-                (object)null);
+                null);
 
         public static object GetCommandParameter(BindableObject view)
         {

@@ -413,8 +413,8 @@ namespace LorvaVik.Drivers
             {
 
             // If the work threw, e.Result must not be read, because BackgroundWorker rethrows the
-            // error when Result is accessed. Only the flag is reset and the watchdog stopped. are
-            // is not signalled on this path.
+            // error when Result is accessed. Only the flag is reset and the watchdog stopped.
+            // jobDone is not signalled on this path.
             if (e.Error != null) {
                 LorvaVik.Queues.BlockingQueue.wasError = false;
                 Alarmtimer.Stop();
@@ -567,7 +567,7 @@ namespace LorvaVik.Drivers
             {
 				// Set failures are swallowed so a completion never throws back into
 				// BackgroundWorker.
-				LorvaVik.Queues.BlockingQueue.are.Set();
+				LorvaVik.Queues.BlockingQueue.jobDone.Set();
 			}
 			catch { }
 
@@ -591,77 +591,77 @@ namespace LorvaVik.Drivers
                 case WorkCommand.Satrtup:
                     // The result is set before the work so the completion handler can still tell
                     // which command it was.
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     Read_();
                     return;
                 case WorkCommand.Settings:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     App.logger.Debug("ReadSettings_DoWork");
                     ReadSettings_();
                     return;
                 case WorkCommand.SPD:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     ReadSPD_();
                     return;
                 case WorkCommand.RSUM:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     ReadRsum_();
                     return;
                 case WorkCommand.CA1:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     ReadCA1_();
                     return;
                 case WorkCommand.PING:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     Ping_();
                     App.logger.Debug("PING_DoWork break " + e.Argument.ToString());
                     return;
                 case WorkCommand.PING_2:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     ping_2();
                     return;
                 case WorkCommand.WriteCA0:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _WriteSettings();
                     return;
                 case WorkCommand.WriteSPD:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _WriteSPD();
                     return;
                 case WorkCommand.WriteSUM:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _WriteSum();
                     return;
                 case WorkCommand.WriteCA1:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _WriteCA1();
                     return;
                 case WorkCommand.ReadT:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _ReadT();
                     return;
 
                 // ReadT_2 sends the same request as ReadT. Only the completion message differs.
                 case WorkCommand.ReadT_2:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _ReadT();
                     return;
                 case WorkCommand.WriteT:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _WriteT();
                     return;
                 // ConnectOnly opens the port and runs the handshake exactly like Satrtup, but
                 // reports under a different message.
                 case WorkCommand.ConnectOnly:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     Read_();
                     return;
                 case WorkCommand.BRM:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _SetBRM();
                     return;
                 case WorkCommand.Close:
-                    e.Result = (WorkCommand)e.Argument;
+                    e.Result = e.Argument;
                     _SetClose();
                     return;
 

@@ -7,7 +7,7 @@ namespace LorvaVik.Queues
 {
     /// <summary>
     /// Runs jobs one at a time on a single background thread. After a job's action returns, the
-    /// worker waits on "are" before taking the next job.
+    /// worker waits on jobDone before taking the next job.
     /// </summary>
     public class BlockingQueue   
     {   Thread thread;
@@ -15,7 +15,7 @@ namespace LorvaVik.Queues
         /// Static, so every queue instance and every job share one signal. Jobs call Set when their
         /// work has finished.
         /// </summary>
-        public static ManualResetEvent are = new ManualResetEvent(false);
+        public static ManualResetEvent jobDone = new ManualResetEvent(false);
         public static bool wasError = false; 
         BlockingCollection<aJob> _jobs =new BlockingCollection<aJob>();
 
@@ -80,9 +80,9 @@ namespace LorvaVik.Queues
 
                     // обрабатываем элемент на стороне потребления
                     // Cleared before each job, so the wait below lasts until this job signals.
-                    are.Reset();
+                    jobDone.Reset();
                     job.ActionWrappers_.Invoke();
-                    are.WaitOne();
+                    jobDone.WaitOne();
                 }
             }
             catch (Exception ex)

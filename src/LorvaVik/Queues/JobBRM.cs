@@ -68,7 +68,7 @@ namespace LorvaVik.Queues
 
 
             // Must come last: it lets the queue worker move on to the next job.
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
 

@@ -72,7 +72,7 @@ namespace LorvaVik.Queues
 
             // Releases the queue worker. It is reached even when the task faulted, because the
             // exceptions are caught above.
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
 

@@ -90,7 +90,7 @@ namespace LorvaVik.Queues
             if (neednextstepbreak)
             {Xamarin.Forms.MessagingCenter.Send<object>(this, EventPoolEnum.EventPoolAllowedEvents.CloseDialog.ToString());}
 
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
               
         public async Task Main()

@@ -82,8 +82,8 @@ namespace LorvaVik.Views
 
             // Only this constructor subscribes; a page built with the parameterless constructor
             // never reacts to link loss or disconnect.
-            MessagingCenter.Subscribe<object>((object)this, EventPoolEnum.EventPoolAllowedEvents.ConnetionBreak.ToString(), new Action<object>(this.OnConnetionBreak));
-            MessagingCenter.Subscribe<object>((object)this, EventPoolEnum.EventPoolAllowedEvents.BarsDisconnect.ToString(), new Action<object>(this.OnDisconnect));
+            MessagingCenter.Subscribe<object>(this, EventPoolEnum.EventPoolAllowedEvents.ConnetionBreak.ToString(), OnConnetionBreak);
+            MessagingCenter.Subscribe<object>(this, EventPoolEnum.EventPoolAllowedEvents.BarsDisconnect.ToString(), OnDisconnect);
 
             BarsMainVM sv = App.container.Resolve<BarsMainVM>();
             // The view model comes from the container, so Restart resets the shared instance that
@@ -106,8 +106,8 @@ namespace LorvaVik.Views
             App.mainQueue.OnDisconnect(null);
             // Unsubscribing here means a second BarsDisconnect or ConnetionBreak after the page is
             // gone does not reach it.
-            MessagingCenter.Unsubscribe<object>((object)this, EventPoolEnum.EventPoolAllowedEvents.ConnetionBreak.ToString());
-            MessagingCenter.Unsubscribe<object>((object)this, EventPoolEnum.EventPoolAllowedEvents.BarsDisconnect.ToString());
+            MessagingCenter.Unsubscribe<object>(this, EventPoolEnum.EventPoolAllowedEvents.ConnetionBreak.ToString());
+            MessagingCenter.Unsubscribe<object>(this, EventPoolEnum.EventPoolAllowedEvents.BarsDisconnect.ToString());
             Selec = null;
         }
 

@@ -273,12 +273,12 @@ namespace Termostat.Common
             DateTime errordate = new DateTime(3000, 1, 1, 1, 00, 00);
             try
             {
-                return new DateTime(((int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeYears)) + 1900,
-                (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMonths) + 1,
-                                     (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeDays),
-                                                             (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeHours),
-                                                                                      (int)BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMin),
-                                                                                                              (int)BitConverter.ToUInt16(_bytearray, offset + 8));
+                return new DateTime(BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeYears) + 1900,
+                BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMonths) + 1,
+                                     BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeDays),
+                                                             BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeHours),
+                                                                                      BitConverter.ToUInt16(_bytearray, offset + settingsFirstPartCurenttimeMin),
+                                                                                                              BitConverter.ToUInt16(_bytearray, offset + 8));
             }
             catch (Exception e)
             {
@@ -321,12 +321,12 @@ namespace Termostat.Common
             DateTime errordate = new DateTime(3000, 1, 1, 1, 00, 00);
             try
             {
-                return new DateTime((int)BitConverter.ToUInt16(_bytearray, offset + 0),
-                (int)_bytearray[offset + 2],
-                                     (int)_bytearray[offset + 3],
-                                                             (int)_bytearray[offset + 4],
-                                                                                      (int)_bytearray[offset + 5],
-                                                                                                              (int)BitConverter.ToUInt16(_bytearray, offset + 6));
+                return new DateTime(BitConverter.ToUInt16(_bytearray, offset + 0),
+                _bytearray[offset + 2],
+                                     _bytearray[offset + 3],
+                                                             _bytearray[offset + 4],
+                                                                                      _bytearray[offset + 5],
+                                                                                                              BitConverter.ToUInt16(_bytearray, offset + 6));
             }
             catch (Exception e)
             {

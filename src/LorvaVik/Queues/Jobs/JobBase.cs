@@ -355,7 +355,7 @@ namespace LorvaVik.Queues.Jobs
 
             // Must run after the whole chain so the next queued job starts only when the read
             // sequence is over.
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
       

@@ -14,7 +14,7 @@ namespace LorvaVik.Queues.Jobs
 
 
         /// <summary>
-        /// This Start does not call BlockingQueue.are.Set itself.
+        /// This Start does not call BlockingQueue.jobDone.Set itself.
         /// </summary>
         void Start()
         {

@@ -88,7 +88,7 @@ namespace LorvaVik.Queues.Jobs
             // Restarting here, after every outcome, keeps the polling cycle running even when the
             // read fails.
             App.mainQueue.startTimer();
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
         public JobTime()

@@ -56,7 +56,7 @@ namespace LorvaVik.Queues.Jobs
                 Xamarin.Forms.MessagingCenter.Send<object>(this, EventPoolEnum.EventPoolAllowedEvents.CloseDialog.ToString());
             }
 
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
         public JobWBase(Object _argument)

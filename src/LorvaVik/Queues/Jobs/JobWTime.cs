@@ -42,7 +42,7 @@ namespace LorvaVik.Queues.Jobs
 
             // As JobTime ends: polling goes on whatever the outcome.
             App.mainQueue.startTimer();
-            BlockingQueue.are.Set();
+            BlockingQueue.jobDone.Set();
         }
 
         public JobWTime()
