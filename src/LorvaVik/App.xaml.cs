@@ -133,7 +133,7 @@ namespace LorvaVik
                 // Removes only '/' and '.' from the culture's short date. Any other separator
                 // stays in the file name.
                 var name =  System.DateTime.Now.ToShortDateString().Replace("/", string.Empty).Replace(".", string.Empty) + ".log.csv";
-                path = System.IO.Path.Combine(dir.ToString(), name);
+                path = System.IO.Path.Combine(dir, name);
                 CurrentFile = path;
                 fileTarget.FileName = path;
                 fileTarget.KeepFileOpen = false;
@@ -176,7 +176,7 @@ namespace LorvaVik
             config.AddTarget(fileTarget);
             config.AddTarget(methodTarget);
 
-            // Step 4. Define rules
+            // Define rules
             var fileRule = new LoggingRule("*", LogLevel.Trace, fileTarget);
             // The on-screen feed gets Info and above; the CSV file also gets Trace and Debug.
             var methodRule = new LoggingRule("*", LogLevel.Info, methodTarget);
@@ -184,7 +184,7 @@ namespace LorvaVik
             config.LoggingRules.Add(fileRule);
             config.LoggingRules.Add(methodRule);
 
-            // Step 5. Activate the configuration
+            // Activate the configuration
             config.Reload();
             LogManager.Configuration = config;
 

@@ -91,10 +91,10 @@ namespace LorvaVik.ViewModels
             Header = "Bars02_";
             lSection.Where(it => it.id == 2).FirstOrDefault().HasEarth = false;
             lSection.Where(it => it.id == 3).FirstOrDefault().HasEarth = false;
-            foreach (Section _ in lSection)
+            foreach (Section section in lSection)
             {
-                _.HasChanged = false;
-                _.HasError = false;
+                section.HasChanged = false;
+                section.HasError = false;
             }
             App.container.Resolve<BarsVM>().Clear();
             MainSettings = null;
@@ -253,10 +253,8 @@ namespace LorvaVik.ViewModels
         /// Device answers start with "#Y" on success. Anything else, or an empty answer, ends the
         /// write and throws out of the message handler.
         /// </summary>
-        private void OnWriteTime(object arg1, string arg2)
+        private void OnWriteTime(object arg1, string arg)
         {
-            string arg = arg2;
-
             if (string.IsNullOrEmpty(arg))
             {
                 CloseDialog(dialog, false);
@@ -275,16 +273,15 @@ namespace LorvaVik.ViewModels
 
             // Passes the confirmed answer on under JobTime2 to whoever listens for the end of the
             // time write.
-            MessagingCenter.Send<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobTime2.ToString(), arg2);
+            MessagingCenter.Send<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobTime2.ToString(), arg);
         }
         /// <summary>
         /// Handler for JobTime1. It sets needsteps only after the clock is parsed, so queue polling
         /// resumes only once the answer has been handled, even when parsing was skipped.
         /// </summary>
-        private void OnReadTime(object arg1, string arg2)
+        private void OnReadTime(object arg1, string res)
         {
             App.logger.Trace("JobReadTime Header");
-            string res = arg2;
             var bm = App.container.Resolve<BarsVM>();
             if (res.Contains("#Y;"))
             {
@@ -301,9 +298,8 @@ namespace LorvaVik.ViewModels
         /// Last write step (4/4). When it succeeds, it starts a fresh settings read so the screen
         /// shows what the device now holds.
         /// </summary>
-        private void OnWriteCA1(object arg1, string arg2)
+        private void OnWriteCA1(object arg1, string arg)
         {
-            string arg = arg2;
             var pr = true;
             // One-shot subscription. It is removed on entry so a repeated event cannot run this
             // step twice.
@@ -336,9 +332,8 @@ namespace LorvaVik.ViewModels
         /// <summary>
         /// Write step 3/4. When it succeeds, it sets up step 4/4 (CA1).
         /// </summary>
-        private void OnWriteSUM(object arg1, string arg2)
+        private void OnWriteSUM(object arg1, string arg)
         {
-            string arg = arg2;
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobWSum.ToString()); } catch { }
             var pr = true;
             if (string.IsNullOrEmpty(arg))
@@ -375,9 +370,8 @@ namespace LorvaVik.ViewModels
         /// <summary>
         /// Write step 2/4. When it succeeds, it sets up step 3/4 (sum block).
         /// </summary>
-        private void OnWriteSPD(object arg1, string arg2)
+        private void OnWriteSPD(object arg1, string arg)
         {
-            string arg = arg2;
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobWSPD.ToString()); } catch { }
 
             var pr = true;
@@ -412,10 +406,9 @@ namespace LorvaVik.ViewModels
         /// Write step 1/4 handler, subscribed in wpComm. When it succeeds, it sets up step 2/4
         /// (SPD).
         /// </summary>
-        private void OnWriteCA0(object arg1, string arg2)
+        private void OnWriteCA0(object arg1, string arg)
         {
             App.logger.Debug($"Write CA0 Breaking");
-            string arg = arg2;
 
             try { MessagingCenter.Unsubscribe<object, string>(this, EventPoolEnum.EventPoolAllowedEvents.JobWBase.ToString()); } catch { }
             var pr = true;
@@ -623,7 +616,7 @@ namespace LorvaVik.ViewModels
         /// Periodic poll answer. It restarts the timer only when needsteps is still true at the
         /// end. Any failure clears needsteps, which stops polling.
         /// </summary>
-        private void OnJobPing(object arg1, string arg2)
+        private void OnJobPing(object arg1, string res)
         {
             App.mainQueue.StopTimer();
             if (IsDialogPresent) return;
@@ -647,7 +640,6 @@ namespace LorvaVik.ViewModels
             }
             try
             {
-                var res = arg2;
                 if (res.Contains("#Y;"))
                 {
                     int ss = 0;
@@ -693,7 +685,7 @@ namespace LorvaVik.ViewModels
                 isConnect = false;
                 bm.DT.SignalStrength = 0;
                 App.mainQueue.needsteps = false;
-                App.logger.Error($"Ping " + arg2);
+                App.logger.Error($"Ping " + res);
                 return;
             }
             if (App.mainQueue.needsteps)
@@ -789,9 +781,8 @@ namespace LorvaVik.ViewModels
         /// Read step 2/5 result (main block). The next read request is issued by the queue itself.
         /// This handler only stores the block and updates the title.
         /// </summary>
-        private void OnJobBase(object arg1, string arg2)
+        private void OnJobBase(object arg1, string arg)
         {
-            string arg = arg2;
             commandnum = 1;
 
             if (string.IsNullOrEmpty(arg))
@@ -812,18 +803,16 @@ namespace LorvaVik.ViewModels
             MainSettings = arg;
             dialog.Title = "Чтение настроек : 2/5";
         }
-        private void OnJobSPD(object arg1, string arg2)
+        private void OnJobSPD(object arg1, string arg)
         {
             try
             {
-                var iii = arg2;
-                App.logger.Debug("Read SPD  OnJobSPD " + iii);
+                App.logger.Debug("Read SPD  OnJobSPD " + arg);
             }
             catch
             {
 
             }
-            string arg = arg2;
             commandnum = 2;
             if (string.IsNullOrEmpty(arg))
             {
@@ -847,9 +836,8 @@ namespace LorvaVik.ViewModels
         /// Read step 4/5. If the answer is empty, this handler does not call ontimerStop, unlike
         /// the other read steps.
         /// </summary>
-        private void OnJobRsum(object arg1, string arg2)
+        private void OnJobRsum(object arg1, string arg)
         {
-            string arg = arg2;
             commandnum = 3;
             if (string.IsNullOrEmpty(arg))
             {
@@ -872,9 +860,8 @@ namespace LorvaVik.ViewModels
         /// <summary>
         /// Handler for JobTime3 in the read chain. It stores the clock for the time block.
         /// </summary>
-        private void OnReadTime_2(object arg1, string arg2)
+        private void OnReadTime_2(object arg1, string arg)
         {
-            string arg = arg2;
             commandnum = 4;
             if (string.IsNullOrEmpty(arg))
             {
@@ -928,10 +915,9 @@ namespace LorvaVik.ViewModels
         /// mode, 1 for AC and 0 for the others. Any failure while filling the sub-models turns into
         /// a single exception.
         /// </summary>
-        private void OnJobCA1(object arg1, string arg2)
+        private void OnJobCA1(object arg1, string arg)
         {
             App.logger.Info($"Read CA1 End");
-            string arg = arg2;
 
 
 
@@ -1004,7 +990,7 @@ namespace LorvaVik.ViewModels
         /// First ping after reading. It closes the progress dialog and, if the answer is valid,
         /// turns on periodic polling. From then on, answers arrive as JobPing.
         /// </summary>
-        private void OnJobPing_2(object arg1, string arg2)
+        private void OnJobPing_2(object arg1, string res)
         {
             CloseDialog(dialog, false);
             App.logger.Trace("CloseDialog");
@@ -1028,7 +1014,6 @@ namespace LorvaVik.ViewModels
 
             try
             {
-                var res = arg2;
                 if (res.Contains("#Y;"))
                 {
                     isConnect = true;
@@ -1061,7 +1046,7 @@ namespace LorvaVik.ViewModels
                 isConnect = false;
                 bm.DT.SignalStrength = 0;
                 App.mainQueue.needsteps = false;
-                App.logger.Error($"Ping2 " + arg2);
+                App.logger.Error($"Ping2 " + res);
                 throw new InvalidOperationException("Ping_2");
             }
             App.mainQueue.needsteps = true;

@@ -265,19 +265,19 @@ namespace LorvaVik.ViewModels
 
         internal string Getparsvalue(Dictionary<string, string> parsmap, string v)
         {
-            string fp1 = "";
+            string value = "";
             try
             {
-                // A missing key is only logged. fp1 is then null, which the null-coalescing return
+                // A missing key is only logged. value is then null, which the null-coalescing return
                 // below turns into "".
-                if (!parsmap.TryGetValue(v, out fp1))
+                if (!parsmap.TryGetValue(v, out value))
                 {
                     App.logger.Warn($"Параметр {v} не найден");
                 }
             }
             catch
             { }
-            return fp1?.Trim() ?? "";
+            return value?.Trim() ?? "";
         }
 
 

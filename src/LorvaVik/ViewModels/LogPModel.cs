@@ -36,8 +36,8 @@ namespace LorvaVik.ViewModels
         {
             // ShowAlert returns a nullable bool. Only an explicit false cancels; a null result
             // still goes on to clear.
-            bool? abc = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Очистить журнал", "Да", "Нет");
-            if (abc == false)
+            bool? answer = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Очистить журнал", "Да", "Нет");
+            if (answer == false)
             { return; }
             // This clears only the list in memory. The log files on disk are not touched.
             LOGs?.Clear();
@@ -54,8 +54,8 @@ namespace LorvaVik.ViewModels
         }
         private async void OnClearFilePressCommand(object item)
         {
-            bool? abc = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Очистить текущий файл журнала", "Да", "Нет");
-            if (abc == false)
+            bool? answer = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Очистить текущий файл журнала", "Да", "Нет");
+            if (answer == false)
             { return; }
             var helper = DependencyService.Get<IFileHelper>();
             // Clears the contents of the current log file through the platform file helper. A
@@ -78,8 +78,8 @@ namespace LorvaVik.ViewModels
         }
         private async void OnClearALLPressCommand(object item)
         {
-            bool? abc = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Удалить все Файлы журнала", "Да", "Нет");
-            if (abc == false)
+            bool? answer = await App.container.Resolve<IMessageBoxService>().ShowAlert("Журнал", "Удалить все Файлы журнала", "Да", "Нет");
+            if (answer == false)
             { return; }
             var helper = DependencyService.Get<IFileHelper>();
             // Deletes every log file in the log directory. A false return reports a failure.

@@ -18,15 +18,15 @@ namespace LorvaVik.ViewModels
         {
             // DependencyService.Get returns null when no platform implementation is registered,
             // and the next line would then throw.
-            IUSBFinder cont2 = DependencyService.Get<IUSBFinder>();
-            if (cont2.Getmanager()!=null)
+            IUSBFinder finder = DependencyService.Get<IUSBFinder>();
+            if (finder.Getmanager()!=null)
             {
-                List<UsbDev> vv = cont2.GetUSBBARSList();
+                List<UsbDev> devices = finder.GetUSBBARSList();
                
                 
                 // Items is assigned only when the USB manager exists; otherwise it stays null, and
                 // bindings must allow for that.
-                Items = BConverter.hToObservableCollection(vv);
+                Items = BConverter.hToObservableCollection(devices);
             }
             
         }
