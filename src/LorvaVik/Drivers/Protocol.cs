@@ -743,8 +743,7 @@ namespace LorvaVik.Drivers
                 lock (mut) { wbuffer =""; }
             }
             catch (System.IO.IOException errorMessageEOS) { }
-            int oldTimeOut = 0;
-            oldTimeOut = Xamarin.Forms.DependencyService.Get<ISyncSPPBth>().TimeOut;
+            int oldTimeOut = Xamarin.Forms.DependencyService.Get<ISyncSPPBth>().TimeOut;
             if (!Xamarin.Forms.DependencyService.Get<ISyncSPPBth>().IsOpen)
             {
                 return false;
@@ -814,7 +813,6 @@ namespace LorvaVik.Drivers
                 {
                     App.logger.Trace("READ " + comand + " tryCount=" + tryCount.ToString());
                 }
-                obuffer = "";
                 // readlen turns "#N;" into null while tries remain, so it lands in the empty
                 // branch and costs one try.
                 obuffer = readlen(oldTimeOut, tryCount);

@@ -45,10 +45,10 @@ namespace LorvaVik.ViewModels.BlueTooth
             {
                 // Only devices whose name contains "BARS02_" are listed. Any failure while reading
                 // paired devices is logged, and Items stays as the empty collection.
-                IEnumerable<InTheHand.Net.Sockets.BluetoothDeviceInfo> PairedDevices_ = client.PairedDevices.Where(it => it.DeviceName.Contains("BARS02_"));
+                IEnumerable<InTheHand.Net.Sockets.BluetoothDeviceInfo> pairedDevices = client.PairedDevices.Where(it => it.DeviceName.Contains("BARS02_"));
                 // Replacing Items, rather than adding to it, raises a property change so bound
                 // views pick up the new collection.
-                Items = BConverter.hToObservableCollection<BluetoothDeviceInfo>(PairedDevices_);
+                Items = BConverter.hToObservableCollection<BluetoothDeviceInfo>(pairedDevices);
             }
             catch (System.Exception cve)
             {
